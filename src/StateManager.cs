@@ -1,5 +1,5 @@
 using UnityEngine;
-using gw.Utilities;
+using cydarel.Utilities;
 
 namespace Crossing
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using gw.Tweening;
+using cydarel.Tweening;
 
 namespace Crossing.Effects
 {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using gw.Tweening;
+using cydarel.Tweening;
 using UI = UnityEngine.UI;
 
 namespace Crossing.Effects

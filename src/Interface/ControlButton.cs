@@ -1,5 +1,5 @@
 using UnityEngine;
-using gw.Interface.Buttons;
+using cydarel.Interface.Buttons;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

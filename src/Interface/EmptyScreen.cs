@@ -1,5 +1,5 @@
 using UnityEngine;
-using gw.Interface;
+using cydarel.Interface;
 
 namespace Crossing.Interface
 {

@@ -1,8 +1,8 @@
 using UnityEngine;
 using FullInspector;
 using UnityEngine.UI;
-using gw.Tweening;
-using gw.Promises;
+using cydarel.Tweening;
+using cydarel.Promises;
 
 namespace Crossing.Interface
 {

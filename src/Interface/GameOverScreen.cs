@@ -1,5 +1,5 @@
 using UnityEngine;
-using gw.Interface;
+using cydarel.Interface;
 using FullInspector;
 using UnityEngine.UI;
 using Crossing.Levels;
@@ -55,7 +55,7 @@ namespace Crossing.Interface
 
 			CrossingCamera.Instance.ChangePosition (CameraPosition.CameraPositionGroup.CarDead, true);
 			// A zero-point event that only carries the reason text into the score list.
-			scoreEvent = new ScoreEvent (Vector3.zero, 0, Reason, 0f, string.Empty);
+			scoreEvent = new ScoreEvent (Vector3.zero, 0, Reason, 0, string.Empty);
 			LevelScore.Instance.AddTemp (scoreEvent, true);
 
 			// The score button and forward input stay locked until this recording finishes.

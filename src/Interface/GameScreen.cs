@@ -1,6 +1,6 @@
 using FullInspector;
-using gw.Interface;
-using gw.Tweening;
+using cydarel.Interface;
+using cydarel.Tweening;
 using Crossing.Cameras;
 using Crossing.Effects;
 using Crossing.Levels;
@@ -10,7 +10,6 @@ using Crossing.Levels.Scores;
 using Crossing.Levels.Traffic;
 using Crossing.Levels.Traffic.Attachments;
 using Crossing.Services;
-using Settings;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

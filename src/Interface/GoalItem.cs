@@ -1,4 +1,4 @@
-using gw.Tweening;
+using cydarel.Tweening;
 using Crossing.Levels.Goals;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using System;
 using Crossing.Levels;
 using FullInspector;
-using gw.Interface;
+using cydarel.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

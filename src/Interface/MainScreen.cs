@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Crossing.Services;
 using FullInspector;
-using gw.Interface;
-using gw.Tweening;
+using cydarel.Interface;
+using cydarel.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +58,7 @@ namespace Crossing.Interface
         /// </summary>
         private bool? needsUpdate;
         
-        public override void Initialize(gw.Interface.Menu menu)
+        public override void Initialize(cydarel.Interface.Menu menu)
         {
             base.Initialize(menu);
             

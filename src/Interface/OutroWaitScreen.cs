@@ -1,4 +1,4 @@
-using gw.Interface;
+using cydarel.Interface;
 using UnityEngine;
 
 namespace Crossing.Interface

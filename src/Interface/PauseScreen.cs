@@ -1,7 +1,7 @@
 using FullInspector;
 using cydarel.Interface;
 using Crossing.Cameras;
-using Crossing.Cameras.CameraPosition;
+using static Crossing.Cameras.CameraPosition;
 using Crossing.Levels;
 using Crossing.Interface.Social;
 using SA.Analytics.Google;

@@ -1,11 +1,9 @@
 using FullInspector;
-using cydarel.Mathematics;
 using cydarel.Promises;
 using cydarel.Utilities;
 using SA.Analytics.Google;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,7 +1,5 @@
 using System;
-using Crossing.Computer;
 using Crossing.Levels.Generators;
-using Crossing.Levels.Generators.ObjectPool;
 using Crossing.Levels.Generators.Placeholders;
 using FullInspector;
 using UnityEngine;

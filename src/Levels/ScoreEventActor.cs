@@ -1,6 +1,4 @@
-using Crossing.Computer;
 using Crossing.Levels.Generators;
-using Crossing.Levels.Generators.ObjectPool;
 using Crossing.Levels.Generators.Placeholders;
 using FullInspector;
 using UnityEngine;

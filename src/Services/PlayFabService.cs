@@ -1,8 +1,8 @@
-using gw.Promises;
+using cydarel.Promises;
 using System.Collections.Generic;
 using Crossing.Levels.Setup;
 using FullInspector;
-using gw;
+using cydarel;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;

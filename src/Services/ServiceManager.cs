@@ -1,4 +1,4 @@
-using gw.Promises;
+using cydarel.Promises;
 using System.Collections.Generic;
 using Crossing.Levels.Setup;
 

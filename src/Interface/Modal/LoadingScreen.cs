@@ -1,5 +1,5 @@
 using FullInspector;
-using gw.Interface;
+using cydarel.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using cydarel.Audio;
 using Crossing.Levels.Traffic;
 
 namespace Crossing.Levels.Dialogs

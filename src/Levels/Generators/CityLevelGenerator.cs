@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using FullInspector;
 using cydarel.Utilities;
-using cydarel.Serialization;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

@@ -1,5 +1,4 @@
 using UnityEngine;
-using cydarel.Serialization;
 
 namespace Crossing.Levels.Generators
 {

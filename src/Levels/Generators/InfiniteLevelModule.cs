@@ -27,7 +27,7 @@ namespace Crossing.Levels.Generators
         public List<PowerupPlaceholder> PowerupPlaceholders = new List<PowerupPlaceholder>();
         public List<PedestrianPlaceholder> PedestrianPlaceholders = new List<PedestrianPlaceholder>();
         public List<PropPlaceholder> PropPlaceholders = new List<PropPlaceholder>();
-        public List<CarPlaceholder> CarPlaceholders = new List<CarPlaceholder>();
+        public List<Placeholders.CarPlaceholder> CarPlaceholders = new List<Placeholders.CarPlaceholder>();
 
         [Header("Build")]
         public Material[] StaticBatchingMaterials;

@@ -6,7 +6,6 @@ using Crossing.Levels.Generators;
 using Crossing.Levels.Pedestrians;
 using Crossing.Levels.Traffic;
 using Crossing.Utility.Pools;
-using DoozyUI;
 using cydarel.Utilities;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ namespace Crossing.Levels.Pedestrians
     using System.Collections;
     using UnityEngine;
 
-    using gw.Promises;
+    using cydarel.Promises;
     using Levels.Generators;
     using Levels.Traffic;
     using Effects;

@@ -7,7 +7,6 @@ using UnityEngine;
 namespace Crossing.Levels.Props
 {
 	using Crossing.Levels.Generators;
-	using Crossing.Levels.Generators.ObjectPool;
 	using Crossing.Levels.Generators.Placeholders;
 
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace Crossing.Levels.Props
 {
 	using Crossing.Levels.Generators;
-	using Crossing.Levels.Generators.ObjectPool;
 	using Crossing.Levels.Generators.Placeholders;
 	using Crossing.Levels.Traffic;
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using gw.Utilities;
+using cydarel.Utilities;
 using FullInspector;
 using Crossing.Effects;
 using System;

@@ -1,5 +1,5 @@
 using Crossing.Interface;
-using gw.Utilities;
+using cydarel.Utilities;
 using UnityEngine;
 
 namespace Crossing.Levels.Traffic

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Crossing.Interface;
 using Crossing.Levels.Pedestrians;
 using FullInspector;
-using gw.Utilities;
+using cydarel.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Crossing.Levels.Traffic.Splines;
 using Crossing.Levels.Generators;
 using FluffyUnderware.Curvy;
-using gw.Utilities;
+using cydarel.Utilities;
 
 #region
 using UnityEngine;

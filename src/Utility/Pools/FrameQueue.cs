@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Crossing.Utility.Pools
+{
+    /// <summary>
+    /// Actions waiting to run, a few per frame, so that spawning a module's contents is spread
+    /// over several frames. Actions run in the order they were added.
+    /// </summary>
+    public class FrameQueue
+    {
+        private readonly Queue<Action> actions = new Queue<Action>();
+
+        public void Add(Action action)
+        {
+            if (action != null)
+            {
+                actions.Enqueue(action);
+            }
+        }
+
+        /// <summary>
+        /// Runs up to count queued actions. An action that throws is logged and skipped, so one
+        /// broken or destroyed target does not hold up the rest.
+        /// </summary>
+        public void Run(int count)
+        {
+            for (int i = 0; i < count && actions.Count > 0; ++i)
+            {
+                Action action = actions.Dequeue();
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError("Queued action failed: " + e);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for Unity's QueryTriggerInteraction: whether a ray or overlap query reports trigger
+// colliders (UseGlobal follows Physics.queriesHitTriggers).
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction
+    {
+        UseGlobal = 0,
+        Ignore = 1,
+        Collide = 2
+    }
+}
