@@ -170,9 +170,10 @@ namespace Crossing.Host
                 {
                     if (c is Button b)
                     {
-                        sb.AppendLine("  button " + b.name + (b.interactable ? string.Empty : " (off)"));
+                        Text label = b.GetComponentInChildren<Text>();
+                        sb.AppendLine("  button " + b.name + (label ? " \"" + label.text + "\"" : string.Empty) + (b.interactable ? string.Empty : " (off)"));
                     }
-                    else if (c is Text t && t.enabled && !string.IsNullOrEmpty(t.text))
+                    else if (c is Text t && t.enabled && !string.IsNullOrEmpty(t.text) && !t.GetComponentInParent<Button>())
                     {
                         sb.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " / "));
                     }

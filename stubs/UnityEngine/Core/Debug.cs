@@ -64,7 +64,9 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty);
+            string trace = exception.StackTrace ?? string.Empty;
+            string first = trace.Split('\n')[0].Trim();
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (first.Length > 0 ? " (" + first + ")" : string.Empty), trace);
         }
 
         public static void LogException(Exception exception, Object context)

@@ -62,6 +62,32 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Ends the running game as quitting the player would, so that the next start begins
+        /// afresh: PlayerPrefs are saved, every object is destroyed, and the clocks, input, scenes
+        /// and queues start over.
+        /// </summary>
+        public static void Reset()
+        {
+            PlayerPrefs.Save();
+            foreach (GameObject go in GameObject.AllObjects())
+            {
+                if (!go.isDestroyed && go.transform.parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
+            behaviours.Clear();
+            pendingStarts.Clear();
+            coroutines.Clear();
+            endOfFrameDestroys.Clear();
+            timedDestroys.Clear();
+            SceneManagement.SceneManager.Reset();
+            Time.Reset();
+            Input.Reset();
+            PlayerPrefs.Reload();
+        }
+
         internal static void Register(Component c)
         {
             if (c is MonoBehaviour mb)

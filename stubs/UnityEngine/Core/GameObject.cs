@@ -150,6 +150,7 @@ namespace UnityEngine
                 }
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c);
             Attach(c);
             if (activeInHierarchy)
             {

@@ -84,6 +84,13 @@ namespace UnityEngine
             return !keys.Contains(key) && previousKeys.Contains(key);
         }
 
+        internal static void Reset()
+        {
+            axes.Clear();
+            keys.Clear();
+            EndFrame();
+        }
+
         internal static void EndFrame()
         {
             previousAxes.Clear();

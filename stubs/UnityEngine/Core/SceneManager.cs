@@ -205,6 +205,14 @@ namespace UnityEngine.SceneManagement
             next.Key.Complete();
         }
 
+        internal static void Reset()
+        {
+            loaded.Clear();
+            operations.Clear();
+            active = null;
+            waitedFrames = 0;
+        }
+
         private static void Build(string sceneName, LoadSceneMode mode)
         {
             if (!builders.TryGetValue(sceneName, out Action build))

@@ -55,6 +55,20 @@ namespace UnityEngine
             inFixedStep = false;
         }
 
+        internal static void Reset()
+        {
+            scaledDelta = 0f;
+            inFixedStep = false;
+            levelLoadTime = 0f;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+            unscaledDeltaTime = 0f;
+            time = 0f;
+            unscaledTime = 0f;
+            fixedTime = 0f;
+            frameCount = 0;
+        }
+
         internal static void LevelLoaded()
         {
             levelLoadTime = time;
