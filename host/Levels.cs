@@ -45,22 +45,19 @@ namespace Crossing.Host
             Screen<EmptyScreen>(menu.transform).name = "Empty";
             Screen<LevelOutroScreen>(menu.transform);
 
-            AddRoad(level.transform, info.Instance);
-            AddWorld(level.transform, info.Instance);
-            AddPlay(level.transform, info.Instance);
-            AddEndOfRun(level.transform, info.Instance);
+            AddToLevelRoad(level.transform, info.Instance);
+            AddToLevelWorld(level.transform, info.Instance);
+            AddToLevelPlay(level.transform, info.Instance);
+            AddToLevelEndOfRun(level.transform, info.Instance);
         }
 
-        /// <summary>Issue 8: the endless road and what drives on it.</summary>
-        static partial void AddRoad(Transform level, LevelInfo info);
+        /// <summary>What each area adds to a level: the road, the world, play, the end of the run.</summary>
+        static partial void AddToLevelRoad(Transform level, LevelInfo info);
 
-        /// <summary>Issue 9: traffic, police, pedestrians.</summary>
-        static partial void AddWorld(Transform level, LevelInfo info);
+        static partial void AddToLevelWorld(Transform level, LevelInfo info);
 
-        /// <summary>Issue 10: goals, powerups, props, scores.</summary>
-        static partial void AddPlay(Transform level, LevelInfo info);
+        static partial void AddToLevelPlay(Transform level, LevelInfo info);
 
-        /// <summary>Issue 11: game-over areas, sequences, timer.</summary>
-        static partial void AddEndOfRun(Transform level, LevelInfo info);
+        static partial void AddToLevelEndOfRun(Transform level, LevelInfo info);
     }
 }

@@ -50,10 +50,20 @@ namespace Crossing.Host
             Hats.Add(Hat("Nitro Helmet", "hat_nitro", 100, null));
             Hats.Add(Hat("Shockwave Crown", "hat_shockwave", 300, null));
             BuildEffectPrefabs();
-            BuildMorePrefabs();
+            AddPrefabsRoad();
+            AddPrefabsWorld();
+            AddPrefabsPlay();
+            AddPrefabsEndOfRun();
         }
 
-        static partial void BuildMorePrefabs();
+        /// <summary>What each area adds to the prefabs.</summary>
+        static partial void AddPrefabsRoad();
+
+        static partial void AddPrefabsWorld();
+
+        static partial void AddPrefabsPlay();
+
+        static partial void AddPrefabsEndOfRun();
 
         /// <summary>A car body: a box with a Rigidbody, the RCC controller and a hat position.</summary>
         public static T Car<T>(string name, Transform parent, Vector3 position, Action<T> set) where T : Car

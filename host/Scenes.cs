@@ -204,7 +204,17 @@ namespace Crossing.Host
             Screen<GameOverScreen>(menu.transform);
             Screen<LeaderboardScreen>(menu.transform);
             Screen<ShareScreen>(menu.transform);
-            BuildScreens(menu);
+            GameScreen game = menu.GetComponentInChildren<GameScreen>(true);
+            game.TotalScoreFormat = "{0}";
+            game.CurrencyFormat = "{0}";
+            game.LevelSpecificScoreFormat = "{0}";
+            game.TimerFormat = "{0:0}";
+            game.TotalScoreCountSpeed = 5f;
+            AddToMainMenus(menu);
+            AddToMainRoad(menu);
+            AddToMainWorld(menu);
+            AddToMainPlay(menu);
+            AddToMainEndOfRun(menu);
 
             SocialMenu social = Make.Add<SocialMenu>(Make.Ui("SocialMenu", canvas.transform));
             social.StartScreen = Screen<SocialMainScreen>(social.transform);
@@ -219,7 +229,20 @@ namespace Crossing.Host
             return screen;
         }
 
-        static partial void BuildScreens(GameMenu menu);
+        /// <summary>What each area adds to the main scene (screens' settings, its own objects).</summary>
+        static partial void AddToMainMenus(GameMenu menu);
+
+        static partial void AddToMainRoad(GameMenu menu);
+
+        static partial void AddToMainWorld(GameMenu menu);
+
+        static partial void AddToMainPlay(GameMenu menu);
+
+        static partial void AddToMainEndOfRun(GameMenu menu);
+
+        static partial void AddToMenuLevelMenus(Transform level);
+
+        static partial void AddToMenuLevelWorld(Transform level);
 
         static partial void RegisterLevels();
 
@@ -229,6 +252,8 @@ namespace Crossing.Host
             level.GetComponent<Level>().Info = MenuLevel;
             Ground(level.transform, Vector3.zero, new Vector3(200f, 1f, 200f));
             BuildMenuCars(level.transform);
+            AddToMenuLevelMenus(level.transform);
+            AddToMenuLevelWorld(level.transform);
         }
 
         /// <summary>A static box to drive and stand on, its top at the given height.</summary>
