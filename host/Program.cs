@@ -168,6 +168,10 @@ namespace Crossing.Host
                 }
                 foreach (Component c in current.GetComponentsInChildren<Component>())
                 {
+                    if (c.transform.lossyScale.x == 0f)
+                    {
+                        continue;
+                    }
                     if (c is Button b)
                     {
                         Text label = b.GetComponentInChildren<Text>();

@@ -60,7 +60,7 @@ namespace Crossing.Host
             Make.Add<LocalStore>(managers, s => s.Version = "1");
             Make.Add<TimeManager>(managers, t =>
             {
-                t.ChangeSpeed = 5f;
+                t.ChangeSpeed = 0.1f;
                 t.PhysicsFactor = 0.02f;
                 t.MinimumTimeScale = 0.05f;
             });
@@ -135,9 +135,9 @@ namespace Crossing.Host
             cameraObject.tag = "MainCamera";
             CrossingCamera crossing = Make.Add<CrossingCamera>(cameraObject, c =>
             {
-                c.DefaultLookInterpolation = 5f;
-                c.DefaultMoveInterpolation = 5f;
-                c.DefaultFovInterpolation = 5f;
+                c.DefaultLookInterpolation = 0.05f;
+                c.DefaultMoveInterpolation = 0.05f;
+                c.DefaultFovInterpolation = 0.05f;
             });
             crossing.UICamera = Make.Object("UICamera", cameraObject.transform, typeof(Camera)).GetComponent<Camera>();
             crossing.Positions = new List<CameraPosition>();
@@ -159,8 +159,8 @@ namespace Crossing.Host
                 p.Group = group;
                 p.RelativeOffset = offset;
                 p.RelativeLookAtOffset = new Vector3(0f, 1f, 0f);
-                p.LookInterpolation = 5f;
-                p.MoveInterpolation = 5f;
+                p.LookInterpolation = 0.05f;
+                p.MoveInterpolation = 0.05f;
                 p.Default = isDefault;
             });
         }
@@ -217,7 +217,9 @@ namespace Crossing.Host
             AddToMainEndOfRun(menu);
 
             SocialMenu social = Make.Add<SocialMenu>(Make.Ui("SocialMenu", canvas.transform));
-            social.StartScreen = Screen<SocialMainScreen>(social.transform);
+            SocialMainScreen header = Screen<SocialMainScreen>(social.transform);
+            header.DefaultCurrencyText = "0";
+            social.StartScreen = header;
             Screen<SocialGameScreen>(social.transform);
         }
 

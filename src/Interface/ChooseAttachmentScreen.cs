@@ -471,6 +471,12 @@ namespace Crossing.Interface
 
 		void Back()
 		{
+			// A hat left on show that Play would not allow is not kept for the levels.
+			if (PlayButton != null && !PlayButton.interactable)
+			{
+				LevelConfigurator.Instance.Attachments[AttachmentSlot.Hat] = null;
+			}
+
 			GameMenu.Instance.ChangeScreen<LevelsScreen>(true);
 		}
 

@@ -43,11 +43,12 @@ namespace Crossing.Interface
 		}
 
 		/// <summary>
-		/// Only acts while in the Level state, so repeated calls after game over return null.
+		/// Only acts while in the Level or LevelOutro state, so repeated calls after game over return
+		/// null.
 		/// </summary>
 		public GameOverScreen GameOver (string reason)
 		{
-			if (StateManager.Instance.State != State.Level) {
+			if (StateManager.Instance.State != State.Level && StateManager.Instance.State != State.LevelOutro) {
 				return null;
 			}
 

@@ -32,8 +32,6 @@ namespace Crossing.Levels
 
 			OnExpired.AddListener(() =>
 			{
-				StateManager.Instance.Change(State.LevelOver);
-
 				if(Crossing.Interface.GameMenu.Instance.CurrentScreen is Crossing.Interface.GameScreen)
 					Crossing.Interface.GameMenu.Instance.GameOver("Out of time");
 			});

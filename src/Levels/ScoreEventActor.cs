@@ -120,9 +120,10 @@ namespace Crossing.Levels
 							this.tempAssistScore = this.Origin.AssistScore;
 							this.tempAssistText = this.Origin.Name;
 						}
-						// Hits is counted only for scored hits, which is what Once checks.
+						// Hits is counted only for scored hits, which is what Once checks; the first
+						// one adds chaos.
 						this.Hits += 1;
-						if (this.Hits <= 0)
+						if (this.Hits <= 1)
 							LevelScore.Instance.AddChaos(this.ChaosScore);
 
 						// With BreakOnHit the pending hit score is compared with the break score

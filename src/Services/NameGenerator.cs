@@ -19,7 +19,8 @@ namespace Crossing.Services
 			string first = FirstNames[Random.Range(0, FirstNames.Length)];
 			string last = LastNames[Random.Range(0, LastNames.Length)];
 			string number = Random.Range(MinNumber, MaxNumber).ToString();
-			return first + last + number;
+			// PlayFab usernames hold at most 20 characters, so long name pairs get fewer digits.
+			return first + last + number.Substring(0, Mathf.Min(number.Length, 20 - first.Length - last.Length));
 		}
 
 

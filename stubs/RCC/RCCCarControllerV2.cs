@@ -167,7 +167,7 @@ public class RCCCarControllerV2 : MonoBehaviour
         }
 
         // Brakes, handbrake and rolling resistance slow it toward a standstill.
-        float slowing = braking * BrakeDeceleration + handbrake * HandbrakeDeceleration + (throttle == 0f ? RollingDeceleration : 0f);
+        float slowing = braking * BrakeDeceleration + handbrake * HandbrakeDeceleration + (Mathf.Abs(throttle) < 0.01f ? RollingDeceleration : 0f);
         newForward = Mathf.MoveTowards(newForward, 0f, slowing * dt);
 
         // The tyres hold it sideways; a pulled handbrake lets the rear slide.

@@ -300,9 +300,9 @@ namespace Crossing.Levels.Goals
             {
                 if (gs && !gs.Failed && !gs.Completed)
                 {
-                    // Steps are failed with the flag set to false, and the step that failed is
-                    // skipped because it is already Failed, so this does not recurse into
-                    // OnStepFailed.
+                    // The listener is removed first, so failing an open first step does not
+                    // recurse into OnStepFailed and fail the goal again.
+                    gs.OnFail.RemoveListener(OnStepFailed);
                     gs.Fail("goal failed", false);
                 }
             });

@@ -66,9 +66,9 @@ namespace Crossing.Levels.Interface
 			{
 				Timer -= Time.deltaTime;
 
-				// Only the game screen is changed here; the level menu is left on this screen.
+				// Runs out into the same switch as the forward input.
 				if(Timer.Value < 0f)
-					Crossing.Interface.GameMenu.Instance.ChangeScreen<Crossing.Interface.GameScreen>();
+					Forward();
 			}
 
 			if(InputWrapper.Instance.Forward)

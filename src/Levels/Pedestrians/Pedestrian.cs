@@ -417,15 +417,14 @@ namespace Crossing.Levels.Pedestrians
         }
 
         /// <summary>
-        /// This only raises the flag that OnPostAimIK consumes, then clears the handle so the next
-        /// shot can be scheduled.
+        /// This only raises the flag that OnPostAimIK consumes, then, a frame later, clears the
+        /// handle so the next shot can be scheduled.
         /// </summary>
         private IEnumerator DoShoot()
         {
             this.shooting = true;
-
+            yield return null;
             this.shootingCoroutine = null;
-            yield break;
         }
 
         /// <summary>

@@ -41,7 +41,10 @@ namespace Crossing.Levels.Traffic
             foreach (PoliceSpawner spawner in policeSpawners)
             {
                 GameObject spawn = spawner.Spawn();
-                spawns.Add(spawn);
+                if (spawn)
+                {
+                    spawns.Add(spawn);
+                }
             }
         }
 

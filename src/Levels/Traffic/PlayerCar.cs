@@ -129,8 +129,9 @@ namespace Crossing.Levels.Traffic {
 
             lastPosition = position;
             position = transform.position;
-            // Movement below 1 mm per frame (squared threshold 1e-6) counts as idle.
-            if ((lastPosition - position).sqrMagnitude > 0.000001f) {
+            // Movement below 1 mm per frame (squared threshold 1e-6) counts as idle; outside the
+            // Level state the car is held still, so that time does not count.
+            if ((lastPosition - position).sqrMagnitude > 0.000001f || StateManager.Instance.State != State.Level) {
                 lastMoveTime = Time.time;
             }
 

@@ -144,7 +144,7 @@ namespace Crossing.Levels.Traffic
             var car = lastSpawnInstance.GetComponent<TrafficCar>();
             if (car)
             {
-                car.DesiredSpeed = DesiredSpeed;
+                car.DefaultDesiredSpeed = DesiredSpeed;
             }
 
             var playerCar = lastSpawnInstance.GetComponent<Car>();

@@ -55,7 +55,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (other != null && o == null)
+            if (other != null && ReferenceEquals(o, null))
             {
                 return false;
             }
@@ -77,13 +77,14 @@ namespace UnityEngine
             return !IsNull(o);
         }
 
+        /// <summary>Two objects are equal when they are the same; a destroyed one also equals null.</summary>
         public static bool operator ==(Object a, Object b)
         {
-            bool an = IsNull(a);
-            bool bn = IsNull(b);
+            bool an = ReferenceEquals(a, null);
+            bool bn = ReferenceEquals(b, null);
             if (an || bn)
             {
-                return an && bn;
+                return (an || a.isDestroyed) && (bn || b.isDestroyed);
             }
             return ReferenceEquals(a, b);
         }

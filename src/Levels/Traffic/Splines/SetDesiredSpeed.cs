@@ -1,8 +1,7 @@
 namespace Crossing.Levels.Traffic.Splines
 {
     /// <summary>
-    /// Sets the car's DesiredSpeed, though TrafficCar.Update resets it each frame from the default
-    /// or SpeedZone.
+    /// Sets the car's default desired speed; a SpeedZone still overrides it while the car is inside.
     /// </summary>
     public class SetDesiredSpeed : ControlPointEvent
     {
@@ -10,7 +9,7 @@ namespace Crossing.Levels.Traffic.Splines
 
         public override void Invoke(TrafficCar car)
         {
-            car.DesiredSpeed = DesiredSpeed;
+            car.DefaultDesiredSpeed = DesiredSpeed;
         }
     }
 }
