@@ -1,7 +1,8 @@
 // The world of a level: traffic, police, pedestrians, and what damage leaves behind (fire, smoke,
-// explosions, wrecks). The game's spawners clone the prefabs built here; the level gets a traffic
-// controller with spawners, a spline avenue, waypoints, a parked car and a speed zone, the police
-// with their stars and spawn points, and pedestrians; the menu level gets its police.
+// explosions, wrecks). The game's spawners clone the prefabs built here. Every level gets the traffic
+// controller; City gets traffic spawners, a spline avenue with a speed zone, waypoints, parked and
+// armored cars, the police with two stars, spawn points (one blocked) and roadblocks in the road's
+// modules, and pedestrians; the menu level gets a crash in the street and the police it calls.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -15,7 +16,6 @@ using Crossing.Levels.Props;
 using Crossing.Levels.Traffic;
 using Crossing.Levels.Traffic.Splines;
 using FluffyUnderware.Curvy;
-using Crossing.Utility.Pools;
 using RootMotion.FinalIK;
 using UnityEngine;
 
@@ -41,7 +41,7 @@ namespace Crossing.Host
         private static GameObject[] smoke;
         private static GameObject[] damageSmoke;
 
-        public static int Layer(string name)
+        private static int Layer(string name)
         {
             return LayerMask.NameToLayer(name);
         }
@@ -100,9 +100,7 @@ namespace Crossing.Host
                 p.LookAtPlayerCar = true;
                 p.MaxLookAtAngle = 5f;
                 p.VisionDistance = 60f;
-                p.IdleLines = new[] { "Freeze!" };
                 p.PlayerEnterVisionLines = new[] { "There he is!" };
-                p.CarIdleLines = new[] { "Suspect in sight." };
                 p.DieLines = new[] { "Officer down!" };
             });
 
@@ -128,10 +126,12 @@ namespace Crossing.Host
             {
                 c.Parked = true;
                 c.ExplodeDamageLimit = 6f;
+                c.ExplodeDamage = 30f;
             });
             PolicePrefab = TrafficCar<PoliceCar>("Police Car", 50f, c =>
             {
                 c.ExplodeDamageLimit = 30f;
+                c.DespawnDuration = 10f;
                 c.gameObject.layer = Layer("Police");
                 Eyes(c, LayerMask.GetMask("Traffic"));
                 c.PassangerPrefabs = new Pedestrian[] { OfficerPrefab, OfficerPrefab };
@@ -148,6 +148,7 @@ namespace Crossing.Host
                 c.gameObject.layer = Layer("Police");
                 c.ExplodeDamageLimit = 30f;
             });
+            // The menu's police: the same car, which stops where it is set down.
             PatrolPrefab = UnityEngine.Object.Instantiate(PolicePrefab.gameObject, Make.PrefabRoot).GetComponent<PoliceCar>();
             PatrolPrefab.name = PolicePrefab.name;
             PatrolPrefab.DefaultDesiredSpeed = 0f;
@@ -179,8 +180,6 @@ namespace Crossing.Host
             car.DestroyedPrefab = wreck ? WreckPrefab : null;
             car.DamageLayers = ~LayerMask.GetMask("Ground");
             car.HitEffectLayers = car.DamageLayers;
-            car.DoorOffset = new Vector3(-1.4f, 0f, 0f);
-            car.DoorLayers = Bodies;
         }
 
         /// <summary>An AI car: a traffic body with its desired speed, crash rule, damage and score.</summary>
@@ -195,6 +194,8 @@ namespace Crossing.Host
                 c.GetComponent<MeshRenderer>().localBounds = new Bounds(new Vector3(0f, 0.7f, 0f), new Vector3(2f, 1.4f, 4f));
                 c.gameObject.AddComponent<LevelZoneRegisty>();
                 Wreckable(c, 10f, true);
+                c.DoorOffset = new Vector3(-1.4f, 0f, 0f);
+                c.DoorLayers = Bodies;
                 c.DefaultDesiredSpeed = desiredSpeed;
                 c.CrashDamage = 8f;
                 c.StopOnCrash = true;
@@ -208,7 +209,7 @@ namespace Crossing.Host
                     a.HitScoreText = "Hit";
                     a.BreakScore = 100;
                     a.BreakScoreText = "Wrecked " + name;
-                    a.WantedBreakScore = 1f;
+                    a.WantedBreakScore = 1.5f;
                     a.ScoreLayers = LayerMask.GetMask("Car");
                     a.MinHitScoreVelocity = 2f;
                 });
@@ -273,7 +274,7 @@ namespace Crossing.Host
             GameObject bullet = effects.BulletFastPool.SourcePrefab;
             Make.Add<LineRenderer>(bullet);
             Make.Add<BulletEffect>(bullet, b => b.LifeTime = 0.3f);
-            UnityEngine.Object.FindObjectOfType<PoolManager>().CarPrefabs.Add(RoadblockPrefab);
+            UnityEngine.Object.FindObjectOfType<Utility.Pools.PoolManager>().CarPrefabs.Add(RoadblockPrefab);
         }
 
         static partial void AddToLevelWorld(Transform level, LevelInfo info)
@@ -303,8 +304,8 @@ namespace Crossing.Host
             zone.GetComponent<BoxCollider>().size = new Vector3(8f, 2f, 20f);
             Make.Add<SpeedZone>(zone, z => z.Speed = 10f);
 
-            Waypoint(level, "Turn Right", new Vector3(-22f, 0f, 60f), 0f, 90f);
-            Waypoint(level, "Turn Left", new Vector3(-12f, 0f, 60f), 0f, 0f);
+            Waypoint(level, "Turn Right", new Vector3(-22f, 0f, 60f), 90f);
+            Waypoint(level, "Turn Left", new Vector3(-12f, 0f, 60f), 0f);
             Place(VanPrefab, level, new Vector3(-22f, 0.05f, 20f), 0f);
             Place(ParkedPrefab, level, new Vector3(-3f, 0.05f, 25f), 0f);
             Turret(Place(ParkedPrefab, level, new Vector3(24f, 0.05f, 10f), 0f));
@@ -323,23 +324,24 @@ namespace Crossing.Host
                 p.WantedLevelReductionSpeed = 0.2f;
                 p.WantedLevelReductionRadius = 30f;
             });
-            PoliceSpawn(level, "Back Police", new Vector3(6f, 0.05f, -75f), 0f, PoliceSpawner.PoliceSpawnerType.Back);
+            PoliceSpawn(level, "Back Police", new Vector3(2f, 0.05f, -75f), 0f, PoliceSpawner.PoliceSpawnerType.Back);
             PoliceSpawn(level, "Front Police", new Vector3(-6f, 0.05f, 200f), 180f, PoliceSpawner.PoliceSpawnerType.Front);
             PoliceSpawn(level, "Blocked Police", new Vector3(-14f, 0.05f, -65f), 0f, PoliceSpawner.PoliceSpawnerType.Back);
-            GameObject dumpster = Make.Object("Dumpster", level, new Vector3(-14f, 1f, -65f), typeof(BoxCollider));
-            dumpster.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 3f);
+            GameObject van = Make.Object("Broken-down Van", level, new Vector3(-14f, 1f, -65f), typeof(BoxCollider));
+            van.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 4f);
+            van.layer = Layer("Traffic");
 
             foreach (InfiniteLevelModule module in level.GetComponentsInChildren<InfiniteLevelModule>(true))
             {
                 Transform block = Make.Object("Roadblock", module.transform, new Vector3(0f, 0f, module.EndMarker.localPosition.z * 0.8f)).transform;
                 ParkedCar car = UnityEngine.Object.Instantiate(RoadblockPrefab, block);
                 car.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-                module.CarPlaceholders.Add(new Levels.Generators.Placeholders.CarPlaceholder(car, module));
+                module.CarPlaceholders.Add(new CarPlaceholder(car, module));
                 UnityEngine.Object.DestroyImmediate(car.gameObject);
                 Make.Add<Roadblock>(block.gameObject, r => r.WantedStarRequirement = 1);
             }
 
-            Person<Pedestrian>("Walker", level, new Vector3(-20f, 0f, 20f), p =>
+            Person<Pedestrian>("Walker", level, new Vector3(-12f, 0f, 24f), p =>
             {
                 p.IdleLines = new[] { "Nice day.", "Where is my bus?" };
                 p.DieLines = new[] { "Aaargh!" };
@@ -363,7 +365,7 @@ namespace Crossing.Host
 
         static partial void AddToMenuLevelWorld(Transform level)
         {
-            Make.Add<MenuPoliceController>(Make.Object("Menu Police", level), m => m.Limit = 2);
+            Make.Add<MenuPoliceController>(Make.Object("Menu Police", level, typeof(WorldLog)), m => m.Limit = 2);
             Make.Object("LevelZoneCache", level, typeof(LevelZoneCache));
             foreach (LevelZone.ZoneType type in new[] { LevelZone.ZoneType.Near, LevelZone.ZoneType.Front })
             {
@@ -429,10 +431,9 @@ namespace Crossing.Host
             });
         }
 
-        private static void Waypoint(Transform level, string name, Vector3 position, float yaw, float angle)
+        private static void Waypoint(Transform level, string name, Vector3 position, float angle)
         {
             GameObject go = Make.Object(name, level, position, typeof(BoxCollider));
-            go.transform.localRotation = Quaternion.Euler(0f, yaw, 0f);
             go.GetComponent<BoxCollider>().isTrigger = true;
             go.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 4f);
             Make.Add<TrafficWaypoint>(go, w => w.Angles = new[] { new TrafficWaypoint.WaypointAngle { Angle = angle, WaypointsToIgnore = new TrafficWaypoint[0] } });
@@ -450,25 +451,43 @@ namespace Crossing.Host
                 s.MaxStartingSpeed = 8f;
                 s.MinDelay = 1f;
                 s.Type = type;
-                s.BlockLayers = Bodies | LayerMask.GetMask("Default");
+                s.BlockLayers = Bodies;
             });
         }
     }
 
-    /// <summary>The host's readout of the world: once a second in the Level state, traffic, police, pedestrians and damage.</summary>
+    /// <summary>
+    /// The host's readout of the world: once a second in a level (from the Level state on), traffic,
+    /// police, pedestrians and damage; in the menu, the police its crashes called.
+    /// </summary>
     public class WorldLog : MonoBehaviour
     {
         private float next;
+        private int menuPolice;
 
         private void Update()
         {
             PlayerCar car = PlayerCar.Instance;
             PoliceController police = PoliceController.Instance;
-            if (!car || !police || StateManager.Instance.State != State.Level || Time.time < next)
+            if (Time.time < next)
             {
                 return;
             }
             next = Time.time + 1f;
+            if (MenuPoliceController.Instance)
+            {
+                int called = FindObjectsOfType<PoliceCar>().Length;
+                if (called != menuPolice)
+                {
+                    menuPolice = called;
+                    Debug.Log("world: menu police called " + called + " of " + MenuPoliceController.Instance.Limit);
+                }
+                return;
+            }
+            if (!car || !police || StateManager.Instance.State < State.Level)
+            {
+                return;
+            }
             string cars = string.Join(" ", FindObjectsOfType<TrafficCar>().GroupBy(c => c.name).OrderBy(g => g.Key).Select(g => g.Key + " x" + g.Count()));
             Debug.Log(string.Format(CultureInfo.InvariantCulture,
                 "world: traffic {0}/{1} [{2}] | wanted {3:0.0} star {4} police front {5} back {6} officers on foot {7} busted {8:0.00} | pedestrians killed {9} | damage {10:0.0}{11}",

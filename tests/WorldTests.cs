@@ -32,11 +32,11 @@ namespace Crossing.Tests
             return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
         }
 
-        /// <summary>Sets a car down at a place, facing +Z, at rest.</summary>
-        private static void Put(Car car, Vector3 position)
+        /// <summary>Sets a car down at a place, facing +Z (or turned by yaw), at rest.</summary>
+        private static void Put(Car car, Vector3 position, float yaw = 0f)
         {
             car.transform.position = position;
-            car.transform.rotation = Quaternion.identity;
+            car.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
             car.Rigidbody.velocity = Vector3.zero;
             car.Rigidbody.angularVelocity = Vector3.zero;
         }
@@ -91,7 +91,7 @@ namespace Crossing.Tests
             }
             Game.Log.Clear();
             Game.Do("seconds 10");
-            Assert.True(Game.Log.Count(l => l == "Lane Spawner - spawned.") >= min && Game.Log.Count(l => l == "Lane Spawner - spawned.") <= max, hold + " " + PlayerCar.Instance.transform.position + " " + string.Join(" | ", Game.Log.Where(l => l.StartsWith("Lane") || l.StartsWith("world"))));
+            Assert.InRange(Game.Log.Count(l => l == "Lane Spawner - spawned."), min, max);
         }
 
         [Fact]
@@ -122,14 +122,14 @@ namespace Crossing.Tests
             City();
             Game.Do("axis forward 1", "axis back 1");
             LevelScore.Instance.OnTempScoreAdd.AddListener(e => Game.Log.Add("score " + e.Text + " " + e.Score));
-            PoliceController.Instance.Add(1f);
+            PoliceController.Instance.Add(1.5f);
             Game.Do("frames 2");
             Assert.True(PoliceController.Instance.WantedStars[0].Active);
             Assert.False(PoliceController.Instance.WantedStars[1].Active);
             Assert.Contains("score Wanted 100", Game.Log);
             PoliceCar police = Assert.Single(PoliceController.Instance.BackPoliceCars).GetComponent<PoliceCar>();
             Assert.Empty(PoliceController.Instance.FrontPoliceCars);
-            Assert.Equal(6f, police.transform.position.x, 0);
+            Assert.Equal(2f, police.transform.position.x, 0);
 
             Assert.True(Game.RunUntil(() => PoliceController.Instance.Police.Count(p => !p.CurrentCar) == 2, 1500));
             Assert.True(Game.RunUntil(() => GameMenu.Instance.CurrentScreen is GameOverScreen, 600));
@@ -249,24 +249,24 @@ namespace Crossing.Tests
         }
 
         [Fact]
-        public void CrashBlowsUpTheParkedCarAndItsBlastWastesThePlayer()
+        public void CrashBlowsUpTheBusAndItsBlastWastesThePlayer()
         {
             City();
-            ParkedCar parked = Named<ParkedCar>("Parked Car");
-            Put(PlayerCar.Instance, new Vector3(-3f, 0.05f, -20f));
+            SplineCar bus = Named<SplineCar>("Bus");
+            Put(PlayerCar.Instance, new Vector3(14f, 0.05f, 45f), 180f);
             Game.Do("axis forward 1");
-            Assert.True(Game.RunUntil(() => parked.Damage > 0f, 300));
+            Assert.True(Game.RunUntil(() => bus.Damage > 0f, 300));
             Game.Do("axis forward 0");
-            Assert.True(parked.Exploding, "past its limit the car burns");
+            Assert.True(bus.Exploding, "past its limit the car burns");
             Assert.True(PlayerCar.Instance.Damage > 5f);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Fire");
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Sparks");
             Assert.True(Game.RunUntil(() => Said("Oops.") && Said("My car!"), 30), "the passenger and the burning car speak");
             Assert.Equal(0f, PoliceController.Instance.WantedLevel);
 
-            Assert.True(Game.RunUntil(() => !parked, 120));
+            Assert.True(Game.RunUntil(() => !bus, 120));
             Assert.Single(Object.FindObjectsOfType<DestroyedCar>());
-            Assert.Equal(1f, PoliceController.Instance.WantedLevel);
+            Assert.Equal(1.5f, PoliceController.Instance.WantedLevel);
             Assert.True(PlayerCar.Instance.Exploding);
             Assert.True(Game.RunUntil(() => GameMenu.Instance.CurrentScreen is GameOverScreen, 10));
             Assert.Equal("Wasted", ((GameOverScreen)GameMenu.Instance.CurrentScreen).Reason);
