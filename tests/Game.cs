@@ -15,6 +15,7 @@ namespace Crossing.Tests
     public static class Game
     {
         public static readonly List<string> Log = new List<string>();
+        private static int starts;
 
         static Game()
         {
@@ -26,6 +27,7 @@ namespace Crossing.Tests
         {
             EngineLoop.Reset();
             Log.Clear();
+            UnityEngine.Random.InitState(++starts);
             data = data ?? Path.Combine(Path.GetTempPath(), "crossing-test-" + Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = data;
             Application.isMobilePlatform = mobile;
