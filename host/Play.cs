@@ -9,6 +9,7 @@ using Crossing.Interface.Navigation;
 using Crossing.Levels;
 using Crossing.Levels.Generators;
 using Crossing.Levels.Goals;
+using Crossing.Levels.Pedestrians;
 using Crossing.Levels.Powerups;
 using Crossing.Levels.Props;
 using Crossing.Levels.Scores;
@@ -25,6 +26,7 @@ namespace Crossing.Host
     {
         public static List<GoalStep> GoalPrefabs = new List<GoalStep>();
         public static GameObject GoalItemPrefab;
+        public static List<Attachment> PowerHats = new List<Attachment>();
 
         private static int CarMask
         {
@@ -47,6 +49,41 @@ namespace Crossing.Host
                 s.Lines = new[] { "Out of my way!" };
             });
 
+            PowerHats.Clear();
+            PowerHats.Add(PowerHat<Fire>("Flame Hat", 3f, f =>
+            {
+                f.Barrel = f.transform;
+                f.BarrelLength = 3f;
+                f.Projectile = Make.Prefab("Projectile", typeof(Rigidbody), typeof(SphereCollider));
+                f.Projectile.GetComponent<SphereCollider>().radius = 0.2f;
+                Make.Add<Projectile>(f.Projectile, p =>
+                {
+                    p.StartingVelocity = 10f;
+                    p.ExplosionRadius = 4f;
+                    p.ExplosionForce = 500f;
+                    p.ExplosionDamage = 10f;
+                });
+            }));
+            PowerHats.Add(PowerHat<Bouncy>("Spring Hat", 3f, b =>
+            {
+                b.Force = new Vector3(0f, 8000f, 0f);
+                b.Lines = new[] { "Boing!" };
+                b.DownforceDelay = 1f;
+                b.Downforce = new Vector3(0f, -2000f, 0f);
+            }));
+            PowerHats.Add(PowerHat<FullRepair>("Wrench Hat", 20f, r => r.Lines = new[] { "Good as new!" }));
+            PowerHats.Add(PowerHat<PassiveRepair>("Halo", 1f, r =>
+            {
+                r.RepairOverTime = 5f;
+                r.RepairPercentOverTime = 0.1f;
+            }));
+            PowerHats.Add(PowerHat<ParticleHat>("Confetti Hat", 3f, h =>
+            {
+                h.Prefabs = new[] { Make.Prefab("Confetti") };
+                h.DestroyTime = 2f;
+            }));
+            PowerHats.Add(FriendHat());
+
             GoalPrefabs.Clear();
             GoalPrefabs.Add(Step<PassGoalStep>("Checkpoint", "Drive through the checkpoint", new Vector3(12f, 4f, 2f), p => p.Payload = Make.Object("Gate", p.transform).transform));
             GoalPrefabs.Add(Step<ParkGoalStep>("Parking", "Park in the bay", new Vector3(6f, 4f, 8f), p =>
@@ -67,6 +104,36 @@ namespace Crossing.Host
                 }).transform;
             }));
 
+            GoalPrefabs.Add(Step<IntroGoalStep>("Hitchhiker", "Stop for the hitchhiker", new Vector3(6f, 4f, 8f), i =>
+            {
+                i.ParkTime = 1f;
+                i.Payload = Person<Pedestrian>("Hitchhiker", i.transform, new Vector3(4f, 0f, 0f), null).transform;
+            }));
+            GoalPrefabs.Add(Step<PedestrianPickupGoalStep>("Passenger", "Pick up the passenger", new Vector3(6f, 4f, 8f), p =>
+            {
+                p.ParkDuration = 1f;
+                p.SpeedLimit = 3f;
+                p.ParkingLine = "Hop in!";
+                p.Payload = Make.Object("Stop", p.transform, new Vector3(4f, 0f, 0f)).transform;
+                Person<Pedestrian>("Passenger", p.Payload, Vector3.zero, null);
+            }));
+            GoalPrefabs.Add(Step<PedestrianDropoffGoalStep>("Drop-off", "Drop the passenger off", new Vector3(6f, 4f, 8f), d =>
+            {
+                d.ParkDuration = 1f;
+                d.SpeedLimit = 3f;
+                d.ParkingLine = "Out you get!";
+                d.DropOffAtGoalPosition = true;
+                d.GameOverOnFailed = true;
+                d.GameOverMessage = "You lost your fare";
+                d.Payload = Make.Object("Curb", d.transform, new Vector3(4f, 0f, 0f)).transform;
+            }));
+            GoalPrefabs.Add(Step<PedestrianGoalStep>("Pest", "Run over the pest", new Vector3(1f, 1f, 1f), p =>
+            {
+                p.GetComponent<Collider>().enabled = false;
+                p.SlomoChance = 0f;
+                p.Payload = Make.Object("Pests", p.transform).transform;
+                Person<Pedestrian>("Pest", p.Payload, Vector3.zero, null);
+            }));
             GameObject item = Make.Ui("GoalItem", Make.PrefabRoot, typeof(GoalItem));
             Make.Fill(item.GetComponent<GoalItem>());
             GoalItemPrefab = item;
@@ -94,6 +161,35 @@ namespace Crossing.Host
             T power = Make.Object("Power", attachment.transform, typeof(T)).GetComponent<T>();
             power.Cooldown = cooldown;
             set(power);
+        }
+
+        /// <summary>A hat not sold in the store (worn only when a level puts it on), with its power.</summary>
+        private static Attachment PowerHat<T>(string name, float cooldown, Action<T> set) where T : Ability
+        {
+            Attachment hat = Hat(name, null, 0, typeof(T));
+            T power = hat.GetComponentInChildren<T>(true);
+            power.Cooldown = cooldown;
+            set(power);
+            return hat;
+        }
+
+        /// <summary>A hat with a pedestrian jointed on top, who drops off with it.</summary>
+        private static FriendHat FriendHat()
+        {
+            GameObject go = Make.Prefab("Friend Hat", typeof(Rigidbody), typeof(BoxCollider), typeof(FixedJoint));
+            go.GetComponent<Rigidbody>().mass = 5f;
+            go.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            go.GetComponent<FixedJoint>().breakForce = 20000f;
+            Pedestrian friend = Person<Pedestrian>("Friend", go.transform, Vector3.up * 0.3f, null);
+            FixedJoint hold = friend.transform.Find("Hips").gameObject.AddComponent<FixedJoint>();
+            hold.connectedBody = go.GetComponent<Rigidbody>();
+            return Make.Add<FriendHat>(go, h =>
+            {
+                h.Slot = AttachmentSlot.Hat;
+                h.Name = "Friend Hat";
+                h.Pedestrian = friend.transform;
+                h.PedestrianJoint = hold;
+            });
         }
 
         /// <summary>A pickup: a trigger sphere with its Powerup.</summary>
@@ -219,6 +315,7 @@ namespace Crossing.Host
             {
                 Goal(play.transform, "Checkpoint run", GoalCategory.Main, 500, 20, 50f, "Checkpoint", "Parking");
                 Goal(play.transform, "Pizza delivery", GoalCategory.Main, 300, 10, 0f, "Pizza", "Parking");
+                Goal(play.transform, "Odd jobs", GoalCategory.Stunt, 100, 5, 0f, "Hitchhiker", "Passenger", "Drop-off", "Pest").ShowInList = false;
                 BuildStreet(play.transform);
             }
             else
@@ -227,9 +324,9 @@ namespace Crossing.Host
             }
         }
 
-        private static void Goal(Transform parent, string name, GoalCategory category, int score, int coins, float repair, params string[] steps)
+        private static Goal Goal(Transform parent, string name, GoalCategory category, int score, int coins, float repair, params string[] steps)
         {
-            Make.Add<Goal>(Make.Object(name, parent), g =>
+            return Make.Add<Goal>(Make.Object(name, parent), g =>
             {
                 g.Name = name;
                 g.Category = category;
@@ -262,6 +359,7 @@ namespace Crossing.Host
                 c.Score = 100;
                 c.Coins = 25;
             });
+            Pickup<HatPickup>("Flame Hat Box", level, new Vector3(0f, 0.5f, 175f), h => h.Attachments.Add(PowerHats[0]));
             Prop<ATM>("ATM", street, new Vector3(0f, 0f, 130f), new Vector3(1.5f, 2f, 1f), 60000f, 20, 100, a => a.Coins = 10);
             Prop<Prop>("Bin", street, new Vector3(-8f, 0f, 20f), Vector3.one, 60000f, 10, 25);
 

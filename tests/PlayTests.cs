@@ -9,6 +9,7 @@ using Crossing.Levels.Generators;
 using Crossing.Levels.Generators.Placeholders;
 using Crossing.Levels.Goals;
 using Crossing.Levels.Interface;
+using Crossing.Levels.Pedestrians;
 using Crossing.Levels.Powerups;
 using Crossing.Levels.Props;
 using Crossing.Levels.Scores;
@@ -358,6 +359,136 @@ namespace Crossing.Tests
             Assert.False(hat.Ability);
             Game.Do("axis fire 1", "frames 4", "axis fire 0");
             Assert.Single(Game.Log, l => l.Contains("ea=activate"));
+        }
+
+        /// <summary>Swaps the car's hat for one of the hats the store does not sell.</summary>
+        private static Attachment Wear(PlayerCar car, string hat)
+        {
+            car.DetachAttachment(AttachmentSlot.Hat);
+            car.CreateAttachment(AttachmentSlot.Hat, Crossing.Host.Scenes.PowerHats.Find(h => h.Name == hat));
+            Game.Do("seconds 0.5");
+            return car.Attachments[AttachmentSlot.Hat];
+        }
+
+        [Theory]
+        [InlineData("Flame Hat")]
+        [InlineData("Spring Hat")]
+        [InlineData("Wrench Hat")]
+        [InlineData("Halo")]
+        [InlineData("Confetti Hat")]
+        public void FireTriggersEachPowerOnceAndItHasItsEffect(string name)
+        {
+            PlayerCar car = Enter();
+            Attachment hat = Wear(car, name);
+            Place(car, car.transform.position);
+            car.AddDamage(50f);
+            Game.Do("frames 5", "axis fire 1", "frames 3", "axis fire 0");
+            Assert.Single(Game.Log, l => l.Contains("ea=activate"));
+            Transform spawned = Object.FindObjectOfType<EffectsFactory>().transform.Find("Projectile") ?? hat.transform.Find("Power/Confetti");
+            switch (name)
+            {
+                case "Flame Hat":
+                    Assert.True(spawned.position.z < car.transform.position.z - 2f, "shot backwards");
+                    Assert.True(Game.RunUntil(() => !spawned, 90), "explodes on the ground before its 5 s");
+                    break;
+                case "Spring Hat": Assert.True(car.Rigidbody.velocity.y > 5f); break;
+                case "Wrench Hat": Assert.Equal(0f, car.Damage); break;
+                case "Halo":
+                    Game.Do("seconds 1");
+                    Assert.InRange(car.Damage, 38f, 46f);
+                    break;
+                case "Confetti Hat":
+                    Assert.NotNull(spawned);
+                    Game.Do("seconds 1.5");
+                    Assert.True(spawned);
+                    Game.Do("seconds 0.6");
+                    Assert.False(spawned);
+                    break;
+            }
+        }
+
+        [Fact]
+        public void AKnockedOffFriendHatDropsItsPedestrian()
+        {
+            PlayerCar car = Enter();
+            FriendHat hat = (FriendHat)Wear(car, "Friend Hat");
+            Assert.Same(hat.transform, hat.Pedestrian.parent);
+            hat.Rigidbody.AddForce(Vector3.up * 100f, ForceMode.VelocityChange);
+            Game.Do("frames 2");
+            Assert.False(hat.Joint);
+            Assert.False(hat.PedestrianJoint);
+            Assert.Same(hat.transform.parent, hat.Pedestrian.parent);
+        }
+
+        /// <summary>Hops the car a module on at a time until the goal's next step of that kind spawns.</summary>
+        private static T NextStep<T>(Goal goal) where T : GoalStep
+        {
+            Hop(() => goal.CurrentSpawnedSteps.Any(s => s is T && !s.Completed));
+            return (T)goal.CurrentSpawnedSteps.First(s => s is T && !s.Completed);
+        }
+
+        private static void Hop(System.Func<bool> until)
+        {
+            InfiniteLevelGenerator road = InfiniteLevelGenerator.InfiniteInstance;
+            for (int i = 0; i < 5 && !until(); i++)
+            {
+                Place(PlayerCar.Instance, road.SpawnedModules.Find(m => m.Index == road.PlayerModuleIndex + 1).transform.position);
+                Game.Do("frames 30");
+            }
+        }
+
+        [Fact]
+        public void PedestrianStepsCompleteByTheirRules()
+        {
+            PlayerCar car = Enter();
+            Goal jobs = LevelGoals.Instance.Goals.First(g => g.Name == "Odd jobs");
+            IntroGoalStep intro = NextStep<IntroGoalStep>(jobs);
+            Place(car, intro.transform.position);
+            Game.Do("seconds 0.5");
+            Assert.Contains(Game.Log, l => l.Contains("NullReferenceException"));
+            Assert.False(intro.Completed);
+            Game.Do("seconds 0.6");
+            Assert.True(intro.Completed, "parked for its ParkTime");
+
+            PedestrianPickupGoalStep pickup = NextStep<PedestrianPickupGoalStep>(jobs);
+            Pedestrian passenger = pickup.Payload.GetComponentInChildren<Pedestrian>();
+            Place(car, pickup.transform.position);
+            Game.Do("seconds 1.2");
+            Assert.True(pickup.Completed);
+            Assert.Same(car, passenger.CurrentCar);
+            Assert.Contains(passenger, car.Passangers);
+
+            PedestrianDropoffGoalStep dropoff = NextStep<PedestrianDropoffGoalStep>(jobs);
+            Place(car, dropoff.transform.position);
+            Game.Do("seconds 0.9");
+            Assert.False(dropoff.Completed);
+            Game.Do("seconds 0.5");
+            Assert.True(dropoff.Completed);
+            Assert.DoesNotContain(passenger, car.Passangers);
+            Assert.Null(passenger.CurrentCar);
+
+            PedestrianGoalStep pest = NextStep<PedestrianGoalStep>(jobs);
+            Place(car, pest.transform.position + Vector3.back * 20f);
+            Game.Do("frames 5");
+            Assert.False(pest.Completed);
+            pest.Payload.GetComponentInChildren<Pedestrian>().Die();
+            Game.Do("frames 2");
+            Assert.True(pest.Completed);
+            Assert.Equal(1, jobs.Completions);
+        }
+
+        [Fact]
+        public void ADropoffReachedWithOnlyTheDriverAboardFailsAndEndsTheRun()
+        {
+            PlayerCar car = Enter();
+            Goal jobs = LevelGoals.Instance.Goals.First(g => g.Name == "Odd jobs");
+            jobs.StepIndex = 2;
+            Assert.Single(car.Passangers);
+            List<GoalStep> failed = new List<GoalStep>();
+            LevelGoals.Instance.OnGoalStepFail.AddListener(failed.Add);
+            Hop(() => failed.Any(s => s is PedestrianDropoffGoalStep));
+            Assert.Single(failed, s => s is PedestrianDropoffGoalStep);
+            Assert.IsType<GameOverScreen>(GameMenu.Instance.CurrentScreen);
         }
 
         [Fact]
