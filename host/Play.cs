@@ -321,6 +321,8 @@ namespace Crossing.Host
             else
             {
                 Goal(play.transform, "Stunt gates", GoalCategory.Stunt, 200, 5, 0f, "Checkpoint");
+                Pickup<HatPickup>("Confetti Hat Box", play.transform, new Vector3(0f, 0.5f, 80f), h => h.Attachments.Add(PowerHats[4]));
+                Pickup<HatPickup>("Friend Hat Box", play.transform, new Vector3(0f, 0.5f, 115f), h => h.Attachments.Add(PowerHats[5]));
             }
         }
 
@@ -360,6 +362,9 @@ namespace Crossing.Host
                 c.Coins = 25;
             });
             Pickup<HatPickup>("Flame Hat Box", level, new Vector3(0f, 0.5f, 175f), h => h.Attachments.Add(PowerHats[0]));
+            Pickup<HatPickup>("Spring Hat Box", level, new Vector3(0f, 0.5f, 215f), h => h.Attachments.Add(PowerHats[1]));
+            Pickup<HatPickup>("Wrench Hat Box", level, new Vector3(0f, 0.5f, 255f), h => h.Attachments.Add(PowerHats[2]));
+            Pickup<HatPickup>("Halo Box", level, new Vector3(0f, 0.5f, 295f), h => h.Attachments.Add(PowerHats[3]));
             Prop<ATM>("ATM", street, new Vector3(0f, 0f, 130f), new Vector3(1.5f, 2f, 1f), 60000f, 20, 100, a => a.Coins = 10);
             Prop<Prop>("Bin", street, new Vector3(-8f, 0f, 20f), Vector3.one, 60000f, 10, 25);
 

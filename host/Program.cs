@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Crossing.Effects;
+using Crossing.Levels.Pedestrians;
+using Crossing.Levels.Traffic;
 using cydarel.Interface;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -154,7 +157,7 @@ namespace Crossing.Host
             }
         }
 
-        /// <summary>Each active menu's current screen with its visible texts and buttons.</summary>
+        /// <summary>Each active menu's current screen with its visible texts and buttons, then each speech bubble on show.</summary>
         public static string Screen()
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -186,6 +189,12 @@ namespace Crossing.Host
                         sb.AppendLine("  field " + f.name + ": " + f.text);
                     }
                 }
+            }
+            foreach (DialogEffect bubble in UnityEngine.Object.FindObjectsOfType<DialogEffect>())
+            {
+                Transform target = bubble.TargetTransform;
+                Component speaker = target ? (Component)target.GetComponentInParent<Pedestrian>() ?? target.GetComponentInParent<Car>() : null;
+                sb.AppendLine("[Speech] " + (speaker ? speaker.name : target ? target.name : "-") + ": " + bubble.GetComponentInChildren<Text>().text.Replace(Environment.NewLine, " / "));
             }
             return sb.ToString();
         }
