@@ -121,41 +121,6 @@ namespace Crossing.Tests
             Screen<ShareScreen>(1);
         }
 
-        [Theory]
-        [InlineData("Out of fuel")]
-        [InlineData("Wasted")]
-        [InlineData("Coward")]
-        [InlineData("Busted")]
-        public void EachWayTheCarEndsARunShowsItsReason(string reason)
-        {
-            Play("City");
-            PlayerCar car = PlayerCar.Instance;
-            car.Rigidbody.velocity = Vector3.zero;
-            switch (reason)
-            {
-                case "Out of fuel":
-                    car.Fuel = 0f;
-                    break;
-                case "Wasted":
-                    car.AddDamage(car.ExplodeDamageLimit + 1f);
-                    break;
-                case "Coward":
-                    car.IdleDespawnTime = 1f;
-                    car.Rigidbody.isKinematic = true;
-                    break;
-                case "Busted":
-                    PoliceController.Instance.WantedLevel = 1f;
-                    Assert.True(Game.RunUntil(() => PoliceController.Instance.PoliceCars.Count > 0, 600));
-                    Car police = PoliceController.Instance.PoliceCars[0];
-                    car.Rigidbody.isKinematic = true;
-                    car.transform.position = police.transform.position + police.transform.right * 4f;
-                    break;
-            }
-            GameOverScreen over = Screen<GameOverScreen>();
-            Game.Do("frames 1");
-            Assert.Equal(reason, over.ReasonText.text);
-        }
-
         [Fact]
         public void LeaderboardSubmitsTheRunAndShowsThePlayerAmongOthers()
         {

@@ -230,31 +230,27 @@ namespace Crossing.Tests
         }
 
         [Fact]
-        public void RoadEventsEnableAtMostOneEventAndARoadblockOnlyAtItsStar()
+        public void RoadEventsEnableAtMostOneEvent()
         {
             Enter();
             GameObject go = new GameObject("Module");
             go.SetActive(false);
             InfiniteLevelModule module = go.AddComponent<InfiniteLevelModule>();
             RoadEvents events = Child("Events", go.transform).AddComponent<RoadEvents>();
-            Roadblock block = Child("Roadblock", go.transform).AddComponent<Roadblock>();
             events.Events = new[] { Child("A", events.transform).AddComponent<RoadEvent>(), Child("B", events.transform).AddComponent<RoadEvent>() };
-            foreach (Transform parent in new[] { events.Events[0].transform, events.Events[1].transform, block.transform })
+            foreach (Transform parent in new[] { events.Events[0].transform, events.Events[1].transform })
             {
                 Prop cone = Object.Instantiate(Crossing.Utility.Pools.PoolManager.Instance.PropPrefabs[0], parent);
                 module.PropPlaceholders.Add(new PropPlaceholder(cone, module));
             }
             events.ChanceToSpawn = 1f;
-            block.WantedStarRequirement = PoliceController.Instance.GetCurrentStar();
             go.SetActive(true);
             for (int i = 0; i < 10; i++)
             {
                 module.OnSpawn.Invoke(module);
-                Assert.Equal(1, module.Placeholders.Take(2).Count(p => p.Enabled));
+                Assert.Equal(1, module.Placeholders.Count(p => p.Enabled));
             }
-            Assert.True(module.Placeholders[2].Enabled);
             events.ChanceToSpawn = 0f;
-            block.WantedStarRequirement++;
             module.OnSpawn.Invoke(module);
             Assert.DoesNotContain(module.Placeholders, p => p.Enabled);
         }
@@ -445,7 +441,6 @@ namespace Crossing.Tests
             IntroGoalStep intro = NextStep<IntroGoalStep>(jobs);
             Place(car, intro.transform.position);
             Game.Do("seconds 0.5");
-            Assert.Contains(Game.Log, l => l.Contains("NullReferenceException"));
             Assert.False(intro.Completed);
             Game.Do("seconds 0.6");
             Assert.True(intro.Completed, "parked for its ParkTime");

@@ -357,23 +357,5 @@ namespace Crossing.Tests
             Game.Do("frames 1");
             Assert.Equal(before, InfiniteLevelGenerator.InfiniteInstance.PlaceholderParent.childCount);
         }
-
-        [Fact]
-        public void TheFrameQueueRunsAFewActionsAFrameAndSkipsOneThatFails()
-        {
-            Game.Start();
-            Game.Do("frames 2");
-            List<int> ran = new List<int>();
-            for (int i = 0; i < 7; i++)
-            {
-                int n = i;
-                PoolManager.Instance.FrameQueue.Add(() => { if (n == 1) { throw new System.InvalidOperationException("broken"); } ran.Add(n); });
-            }
-            Game.Do("frames 1");
-            Assert.Equal(new[] { 0, 2, 3, 4 }, ran);
-            Assert.Contains(Game.Log, l => l.Contains("Queued action failed") && l.Contains("broken"));
-            Game.Do("frames 1");
-            Assert.Equal(new[] { 0, 2, 3, 4, 5, 6 }, ran);
-        }
     }
 }

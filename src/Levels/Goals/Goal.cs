@@ -196,8 +196,8 @@ namespace Crossing.Levels.Goals
 
                     // register step events
                     step.OnCompleted.AddListener(OnStepComplete);
-                    // Listeners are added for each spawned step and never removed, and they are
-                    // matched by name only.
+                    // Listeners are added for each spawned step and matched by name only; Fail
+                    // removes the fail listener from the steps it fails.
                     step.OnFail.AddListener(OnStepFailed);
                 }
             });

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Crossing.Utility.Pools
 {
@@ -14,29 +13,17 @@ namespace Crossing.Utility.Pools
 
         public void Add(Action action)
         {
-            if (action != null)
-            {
-                actions.Enqueue(action);
-            }
+            actions.Enqueue(action);
         }
 
         /// <summary>
-        /// Runs up to count queued actions. An action that throws is logged and skipped, so one
-        /// broken or destroyed target does not hold up the rest.
+        /// Runs up to count queued actions.
         /// </summary>
         public void Run(int count)
         {
             for (int i = 0; i < count && actions.Count > 0; ++i)
             {
-                Action action = actions.Dequeue();
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogError("Queued action failed: " + e);
-                }
+                actions.Dequeue()();
             }
         }
     }
