@@ -107,7 +107,6 @@ namespace Crossing.Tests
             ParkGoalStep park = (ParkGoalStep)run.CurrentSpawnedSteps.First(s => s.Name == "Parking");
             car.AddDamage(30f);
             int coins = LevelScore.Instance.Coins;
-            int temp = LevelScore.Instance.TempScore;
 
             Place(car, park.transform.position);
             Game.Do("seconds 0.9");
@@ -117,7 +116,7 @@ namespace Crossing.Tests
             Assert.Equal(1, run.Completions);
             Assert.Equal(0, run.StepIndex);
             Assert.Equal(coins + 5 + 20, LevelScore.Instance.Coins);
-            Assert.Equal(temp + 500, LevelScore.Instance.TempScore);
+            Assert.Contains(LevelScore.Instance.Events, e => e.Text == "Checkpoint run" && e.Score == 500);
             Assert.True(car.Damage < 1f, "repaired by the goal");
         }
 

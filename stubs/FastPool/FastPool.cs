@@ -36,11 +36,6 @@ public class FastPool
     /// </summary>
     public int Capacity;
 
-    /// <summary>
-    /// Whether the pool is meant to be preloaded when the scene loads (Init preloads either way).
-    /// </summary>
-    public bool WarmOnLoad;
-
     public PoolItemNotificationType NotificationType = PoolItemNotificationType.None;
 
     [NonSerialized]
@@ -57,7 +52,6 @@ public class FastPool
     {
         SourcePrefab = prefab;
         this.rootTransform = rootTransform;
-        WarmOnLoad = warmOnLoad;
         PreloadCount = preloadCount;
         Capacity = capacity;
     }

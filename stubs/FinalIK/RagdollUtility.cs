@@ -1,12 +1,11 @@
-// Stand-in for RootMotion FinalIK's RagdollUtility: switches a character between animation and a
-// physical ragdoll (its bones' rigidbodies and colliders take over from the Animator).
+// Stand-in for RootMotion FinalIK's RagdollUtility: turns an animated character into a physical
+// ragdoll (its bones' rigidbodies and colliders take over from the Animator).
 using UnityEngine;
 
 namespace RootMotion.FinalIK
 {
     /// <summary>
-    /// EnableRagdoll hands the bones to physics and stops the Animator; DisableRagdoll gives them
-    /// back to the Animator.
+    /// EnableRagdoll hands the bones to physics and stops the Animator.
     /// </summary>
     public class RagdollUtility : MonoBehaviour
     {
@@ -18,31 +17,17 @@ namespace RootMotion.FinalIK
             {
                 return;
             }
-            SetPhysical(true);
-        }
-
-        public void DisableRagdoll()
-        {
-            if (!isRagdoll)
-            {
-                return;
-            }
-            SetPhysical(false);
-        }
-
-        private void SetPhysical(bool physical)
-        {
             foreach (Rigidbody body in GetComponentsInChildren<Rigidbody>())
             {
-                body.isKinematic = !physical;
-                body.detectCollisions = physical;
+                body.isKinematic = false;
+                body.detectCollisions = true;
             }
             Animator animator = GetComponentInChildren<Animator>();
             if (animator)
             {
-                animator.enabled = !physical;
+                animator.enabled = false;
             }
-            isRagdoll = physical;
+            isRagdoll = true;
         }
     }
 }

@@ -10,11 +10,8 @@ namespace FullInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = true)]
     public sealed class InspectorCategoryAttribute : Attribute
     {
-        public readonly string Category;
-
         public InspectorCategoryAttribute(string category)
         {
-            Category = category;
         }
     }
 
@@ -40,11 +37,8 @@ namespace FullInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class InspectorTextAreaAttribute : Attribute
     {
-        public readonly float Height;
-
         public InspectorTextAreaAttribute(float height = 250f)
         {
-            Height = height;
         }
     }
 }

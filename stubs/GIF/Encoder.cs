@@ -14,7 +14,6 @@ namespace SA.GIF
     public class Encoder
     {
         private readonly int m_Repeat;
-        private readonly int m_Quality;
         private int m_Delay;
         private int m_Width;
         private int m_Height;
@@ -24,12 +23,11 @@ namespace SA.GIF
         /// <summary>
         /// repeat: -1 plays once, 0 loops forever, n repeats n times after the first play.
         /// quality: 1 (best) to 100 (fastest) colour sampling; the package's quantizer picks the
-        /// palette itself, so the value is only kept.
+        /// palette itself, so the value is not used.
         /// </summary>
         public Encoder(int repeat, int quality)
         {
             m_Repeat = repeat;
-            m_Quality = Math.Max(1, quality);
         }
 
         /// <summary>Delay of each following frame, in milliseconds.</summary>

@@ -29,9 +29,6 @@ namespace SA.GIF
         private int m_Height = 200;
         private int m_FramePerSecond = 15;
         private float m_BufferSize = 3f;
-        // Loop count and colour quality for a GIF made from this recording; only kept.
-        private int m_Repeat;
-        private int m_Quality = 15;
         private int m_MaxFrameCount = 45;
         private float m_Time;
         private bool m_Subscribed;
@@ -54,7 +51,8 @@ namespace SA.GIF
 
         /// <summary>
         /// Sets the frame size (with autoAspect the width follows the camera's aspect), the frame
-        /// rate, the seconds kept, and the GIF loop count and quality. Drops frames already kept.
+        /// rate and the seconds kept (the GIF's loop count and quality are not used here). Drops
+        /// frames already kept.
         /// </summary>
         public void Setup(bool autoAspect, int width, int height, int fps, float bufferSize, int repeat, int quality)
         {
@@ -70,8 +68,6 @@ namespace SA.GIF
             m_Width = Mathf.Max(1, m_Width);
             m_FramePerSecond = Mathf.Max(1, fps);
             m_BufferSize = Mathf.Max(0f, bufferSize);
-            m_Repeat = repeat;
-            m_Quality = Mathf.Clamp(quality, 1, 100);
             m_MaxFrameCount = Mathf.Max(1, Mathf.RoundToInt(m_BufferSize * m_FramePerSecond));
         }
 

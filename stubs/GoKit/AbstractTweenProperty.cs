@@ -19,11 +19,6 @@ public abstract class AbstractTweenProperty
         get { return _isInitialized; }
     }
 
-    public bool isRelative
-    {
-        get { return _isRelative; }
-    }
-
     /// <summary>
     /// Whether this property can animate the target.
     /// </summary>

@@ -1,7 +1,6 @@
 // Stand-in for Stan's Assets Google Analytics SDK client (SA.Analytics.Google.Client): builds
 // Measurement Protocol hits (event, screen view, user timing). Here a hit is not sent over the
-// network: it is recorded in Hits and logged with Debug.Log, and dropped while
-// GA_Settings.Instance.IsDisabled.
+// network: it is logged with Debug.Log, and dropped while GA_Settings.Instance.IsDisabled.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -11,13 +10,10 @@ namespace SA.Analytics.Google
 {
     public class Client
     {
-        /// <summary>Every hit sent (while analytics was enabled), oldest first.</summary>
-        public readonly List<Hit> Hits = new List<Hit>();
-
         /// <summary>Event hit; a value below 0 means "no value".</summary>
         public void SendEventHit(string category, string action, string label = null, int value = -1, bool nonInteraction = false)
         {
-            Hit hit = new Hit { Type = "event", Category = category, Action = action, Label = label, Value = value, NonInteraction = nonInteraction };
+            Hit hit = new Hit { Type = "event" };
             hit.Parameters.Add(new KeyValuePair<string, string>("ec", category));
             hit.Parameters.Add(new KeyValuePair<string, string>("ea", action));
             AddOptional(hit, "el", label);
@@ -35,7 +31,7 @@ namespace SA.Analytics.Google
         /// <summary>Screen view hit for the named screen.</summary>
         public void SendScreenHit(string screenName)
         {
-            Hit hit = new Hit { Type = "screenview", ScreenName = screenName, Value = -1 };
+            Hit hit = new Hit { Type = "screenview" };
             hit.Parameters.Add(new KeyValuePair<string, string>("cd", screenName));
             Send(hit);
         }
@@ -43,7 +39,7 @@ namespace SA.Analytics.Google
         /// <summary>User timing hit: <paramref name="time"/> in milliseconds.</summary>
         public void SendUserTimingHit(string category, string variable, int time, string label = null)
         {
-            Hit hit = new Hit { Type = "timing", Category = category, Action = variable, Label = label, Value = time };
+            Hit hit = new Hit { Type = "timing" };
             hit.Parameters.Add(new KeyValuePair<string, string>("utc", category));
             hit.Parameters.Add(new KeyValuePair<string, string>("utv", variable));
             hit.Parameters.Add(new KeyValuePair<string, string>("utt", time.ToString()));
@@ -65,24 +61,15 @@ namespace SA.Analytics.Google
             {
                 return;
             }
-            Hits.Add(hit);
             Debug.Log("GA hit: " + hit.Payload);
         }
     }
 
-    /// <summary>One recorded hit: its fields and the Measurement Protocol payload it stands for.</summary>
+    /// <summary>One hit: its type, parameters and the Measurement Protocol payload it stands for.</summary>
     public class Hit
     {
         /// <summary>"event", "screenview" or "timing".</summary>
         public string Type;
-        public string Category;
-        /// <summary>Event action, or the timing variable.</summary>
-        public string Action;
-        public string Label;
-        /// <summary>Event value (-1 for none), or the timing in milliseconds.</summary>
-        public int Value;
-        public bool NonInteraction;
-        public string ScreenName;
         public readonly List<KeyValuePair<string, string>> Parameters = new List<KeyValuePair<string, string>>();
 
         /// <summary>The hit as a Measurement Protocol query string, e.g. "v=1&amp;t=event&amp;ec=...".</summary>

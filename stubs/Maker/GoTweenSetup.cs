@@ -18,9 +18,7 @@ namespace cydarel.Tweening
             /// <summary>RectTransform.anchoredPosition towards (Value.x, Value.y).</summary>
             AnchoredPosition,
             /// <summary>Transform.localScale towards Value.</summary>
-            LocalScale,
-            /// <summary>The target's CanvasRenderer colour towards Color.</summary>
-            CanvasRendererColor
+            LocalScale
         }
 
         /// <summary>

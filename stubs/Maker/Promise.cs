@@ -164,30 +164,6 @@ namespace cydarel.Promises
         }
 
         /// <summary>
-        /// Runs the function when this promise resolves and settles like the promise it returns.
-        /// </summary>
-        public Promise Then(Func<Promise> onResolved)
-        {
-            Deferred next = new Deferred();
-            OnSettled(() =>
-            {
-                if (IsResolved)
-                {
-                    Promise chained = null;
-                    if (TryRun(() => chained = onResolved(), next))
-                    {
-                        Follow(chained, next);
-                    }
-                }
-                else
-                {
-                    next.Reject(error);
-                }
-            });
-            return next.Promise;
-        }
-
-        /// <summary>
         /// Runs the action with the exception when this promise is rejected. The returned promise
         /// settles like this one once the handler has run.
         /// </summary>

@@ -37,7 +37,6 @@ namespace PlayFab.ClientModels
 
     public class UpdateUserTitleDisplayNameResult
     {
-        public string DisplayName;
     }
 
     /// <summary>Which parts of the player's data GetPlayerCombinedInfo returns.</summary>
@@ -56,7 +55,6 @@ namespace PlayFab.ClientModels
 
     public class GetPlayerCombinedInfoResult
     {
-        public string PlayFabId;
         public GetPlayerCombinedInfoResultPayload InfoResultPayload;
     }
 
@@ -71,7 +69,6 @@ namespace PlayFab.ClientModels
 
     public class UserAccountInfo
     {
-        public string PlayFabId;
         public string Username;
         public UserTitleInfo TitleInfo;
     }
@@ -152,11 +149,6 @@ namespace PlayFab.ClientModels
     public class ItemInstance
     {
         public string ItemId;
-        public string ItemInstanceId;
-        public string ItemClass;
-        public string DisplayName;
-        public string UnitCurrency;
-        public uint UnitPrice;
     }
 
     public class PurchaseItemRequest
@@ -168,7 +160,6 @@ namespace PlayFab.ClientModels
 
     public class PurchaseItemResult
     {
-        public List<ItemInstance> Items;
     }
 
     public class AddUserVirtualCurrencyRequest
@@ -179,9 +170,5 @@ namespace PlayFab.ClientModels
 
     public class ModifyUserVirtualCurrencyResult
     {
-        public string PlayFabId;
-        public string VirtualCurrency;
-        public int BalanceChange;
-        public int Balance;
     }
 }

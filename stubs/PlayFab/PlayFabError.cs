@@ -4,12 +4,8 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Unknown = 1,
-        Success = 0,
         InvalidParams = 1000,
         AccountNotFound = 1001,
-        InvalidUsername = 1007,
-        InvalidPassword = 1008,
         UsernameNotAvailable = 1009,
         InvalidUsernameOrPassword = 1142,
         NameNotAvailable = 1058,
@@ -24,7 +20,6 @@ namespace PlayFab
     public class PlayFabError
     {
         public int HttpCode;
-        public string HttpStatus;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
 
@@ -33,7 +28,6 @@ namespace PlayFab
             Error = error;
             ErrorMessage = message;
             HttpCode = error == PlayFabErrorCode.NotAuthenticated ? 401 : 400;
-            HttpStatus = HttpCode == 401 ? "Unauthorized" : "BadRequest";
         }
 
         /// <summary>A one-line description of the error, as the SDK prints it.</summary>

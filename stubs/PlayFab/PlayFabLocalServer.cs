@@ -88,12 +88,7 @@ namespace PlayFab
 
         private class OwnedItem
         {
-            public string ItemInstanceId;
             public string ItemId;
-            public string ItemClass;
-            public string DisplayName;
-            public string UnitCurrency;
-            public uint UnitPrice;
         }
 
         private class Statistic
@@ -173,7 +168,7 @@ namespace PlayFab
             ValidateDisplayName(request.DisplayName, account);
             account.DisplayName = request.DisplayName;
             Save();
-            return new UpdateUserTitleDisplayNameResult { DisplayName = account.DisplayName };
+            return new UpdateUserTitleDisplayNameResult();
         }
 
         internal static GetPlayerCombinedInfoResult GetPlayerCombinedInfo(string sessionTicket, GetPlayerCombinedInfoRequest request)
@@ -187,7 +182,6 @@ namespace PlayFab
             {
                 payload.AccountInfo = new UserAccountInfo
                 {
-                    PlayFabId = account.PlayFabId,
                     Username = account.Username,
                     TitleInfo = new UserTitleInfo { DisplayName = account.DisplayName }
                 };
@@ -208,7 +202,7 @@ namespace PlayFab
             {
                 payload.TitleData = new Dictionary<string, string>(Config.TitleData);
             }
-            return new GetPlayerCombinedInfoResult { PlayFabId = account.PlayFabId, InfoResultPayload = payload };
+            return new GetPlayerCombinedInfoResult { InfoResultPayload = payload };
         }
 
         internal static UpdatePlayerStatisticsResult UpdatePlayerStatistics(string sessionTicket, UpdatePlayerStatisticsRequest request)
@@ -312,18 +306,9 @@ namespace PlayFab
             }
 
             account.VirtualCurrency[request.VirtualCurrency] = balance - (int)price;
-            OwnedItem owned = new OwnedItem
-            {
-                ItemInstanceId = NewId(),
-                ItemId = item.ItemId,
-                ItemClass = item.ItemClass,
-                DisplayName = item.DisplayName,
-                UnitCurrency = request.VirtualCurrency,
-                UnitPrice = price
-            };
-            account.Inventory.Add(owned);
+            account.Inventory.Add(new OwnedItem { ItemId = item.ItemId });
             Save();
-            return new PurchaseItemResult { Items = new List<ItemInstance> { ToInstance(owned) } };
+            return new PurchaseItemResult();
         }
 
         internal static ModifyUserVirtualCurrencyResult AddUserVirtualCurrency(string sessionTicket, AddUserVirtualCurrencyRequest request)
@@ -339,13 +324,7 @@ namespace PlayFab
             balance += request.Amount;
             account.VirtualCurrency[request.VirtualCurrency] = balance;
             Save();
-            return new ModifyUserVirtualCurrencyResult
-            {
-                PlayFabId = account.PlayFabId,
-                VirtualCurrency = request.VirtualCurrency,
-                BalanceChange = request.Amount,
-                Balance = balance
-            };
+            return new ModifyUserVirtualCurrencyResult();
         }
 
         #endregion
@@ -514,15 +493,7 @@ namespace PlayFab
 
         private static ItemInstance ToInstance(OwnedItem item)
         {
-            return new ItemInstance
-            {
-                ItemId = item.ItemId,
-                ItemInstanceId = item.ItemInstanceId,
-                ItemClass = item.ItemClass,
-                DisplayName = item.DisplayName,
-                UnitCurrency = item.UnitCurrency,
-                UnitPrice = item.UnitPrice
-            };
+            return new ItemInstance { ItemId = item.ItemId };
         }
 
         #endregion

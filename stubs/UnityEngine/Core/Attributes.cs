@@ -11,22 +11,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
@@ -38,11 +32,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class MultilineAttribute : Attribute
     {
-        public readonly int lines;
-
         public MultilineAttribute(int lines = 3)
         {
-            this.lines = lines;
         }
     }
 
@@ -72,11 +63,8 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public string oldName { get; }
-
         public FormerlySerializedAsAttribute(string oldName)
         {
-            this.oldName = oldName;
         }
     }
 }

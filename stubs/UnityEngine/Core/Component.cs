@@ -36,35 +36,14 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return go.tag; }
-            set { go.tag = value; }
-        }
-
-        public bool CompareTag(string value)
-        {
-            return go.CompareTag(value);
-        }
-
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return go.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            go.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -82,24 +61,9 @@ namespace UnityEngine
             go.GetComponentsInChildren(results);
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            go.GetComponentsInChildren(includeInactive, results);
-        }
-
         public T GetComponentInParent<T>()
         {
             return go.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return go.GetComponentsInParent<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            go.SendMessage(methodName, value, options);
         }
     }
 
@@ -155,30 +119,6 @@ namespace UnityEngine
             {
                 EngineLoop.StopCoroutine(routine);
             }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                if (c.Routine == routine)
-                {
-                    EngineLoop.StopCoroutine(c);
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                EngineLoop.StopCoroutine(c);
-            }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

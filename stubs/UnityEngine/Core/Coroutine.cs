@@ -67,16 +67,13 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             isDone = true;
-            progress = 1f;
             completed?.Invoke(this);
         }
     }
@@ -84,7 +81,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour Owner;
-        internal readonly IEnumerator Routine;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         private object waitingFor;
         private float resumeTime;
@@ -93,7 +89,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
-            Routine = routine;
             Stack.Push(routine);
         }
 

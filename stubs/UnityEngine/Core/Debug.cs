@@ -32,17 +32,7 @@ namespace UnityEngine
             Write(LogType.Log, message, string.Empty);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), string.Empty);
-        }
-
         public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, message, string.Empty);
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write(LogType.Warning, message, string.Empty);
         }
@@ -57,37 +47,11 @@ namespace UnityEngine
             Write(LogType.Error, message, string.Empty);
         }
 
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args), string.Empty);
-        }
-
         public static void LogException(Exception exception)
         {
             string trace = exception.StackTrace ?? string.Empty;
             string first = trace.Split('\n')[0].Trim();
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (first.Length > 0 ? " (" + first + ")" : string.Empty), trace);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
-        {
         }
     }
 }

@@ -89,12 +89,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The scene of the object's root.</summary>
-        public Scene scene
-        {
-            get { return new Scene(transform.root.gameObject.sceneData); }
-        }
-
         internal void MoveToScene(SceneData data)
         {
             sceneData = data;
@@ -109,11 +103,6 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             activeSelfValue = value;
             EngineLoop.HierarchyActivationChanged(this, was);
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
         }
 
         internal void Attach(Component c)
@@ -206,18 +195,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -229,12 +206,6 @@ namespace UnityEngine
                 }
             }
             return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -328,14 +299,6 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
-            {
-                child.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject go in all)
@@ -346,28 +309,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in all)
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return all.FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
         }
     }
 }

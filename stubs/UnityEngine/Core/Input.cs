@@ -6,19 +6,18 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        A = 97,
+        D = 100,
+        G = 103,
+        I = 105,
+        Q = 113,
+        S = 115,
+        T = 116,
+        W = 119,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
-        LeftArrow = 276,
-        LeftShift = 304
+        LeftArrow = 276
     }
 
     public static class Input
@@ -54,21 +53,6 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out float v) ? v : 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
-        public static bool GetButton(string buttonName)
-        {
-            return GetAxis(buttonName) != 0f;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return GetButton(buttonName) && (!previousAxes.TryGetValue(buttonName, out float v) || v == 0f);
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return keys.Contains(key);
@@ -77,11 +61,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return keys.Contains(key) && !previousKeys.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return !keys.Contains(key) && previousKeys.Contains(key);
         }
 
         internal static void Reset()

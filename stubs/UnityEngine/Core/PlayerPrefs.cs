@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs: string, int and float values kept in a JSON file under
+// Stand-in for Unity's PlayerPrefs: string and int values kept in a JSON file under
 // Application.persistentDataPath, written on Save.
 using System.Collections.Generic;
 using System.IO;
@@ -39,11 +39,6 @@ namespace UnityEngine
             return Values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -67,16 +62,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = (double)value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
         }
 
         public static void Save()

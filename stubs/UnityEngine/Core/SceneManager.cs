@@ -33,40 +33,15 @@ namespace UnityEngine.SceneManagement
             this.data = data;
         }
 
-        public string name
-        {
-            get { return data == null ? null : data.name; }
-        }
-
-        public bool isLoaded
-        {
-            get { return data != null && data.isLoaded; }
-        }
-
         public int handle
         {
             get { return data == null ? 0 : data.handle; }
-        }
-
-        public bool IsValid()
-        {
-            return data != null;
         }
 
         public GameObject[] GetRootGameObjects()
         {
             SceneData d = data;
             return GameObject.AllObjects().FindAll(go => go.transform.parent == null && go.sceneData == d).ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.data == b.data;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.data != b.data;
         }
 
         public override bool Equals(object obj)
@@ -115,21 +90,6 @@ namespace UnityEngine.SceneManagement
                 }
                 return active;
             }
-        }
-
-        public static int sceneCount
-        {
-            get { return loaded.Count; }
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(loaded[index]);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(TargetScene);
         }
 
         public static bool SetActiveScene(Scene scene)
@@ -194,7 +154,6 @@ namespace UnityEngine.SceneManagement
             }
             KeyValuePair<AsyncOperation, Action> next = operations.Peek();
             waitedFrames++;
-            next.Key.progress = Mathf.Min(0.9f, waitedFrames / (float)FramesPerOperation);
             if (waitedFrames < FramesPerOperation || !next.Key.allowSceneActivation)
             {
                 return;

@@ -29,11 +29,6 @@ namespace UnityEngine
             get { return time - levelLoadTime; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return scaledDelta; }
-        }
-
         internal static void BeginFrame(float realDelta)
         {
             frameCount++;

@@ -5,12 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentValue;
@@ -177,11 +171,6 @@ namespace UnityEngine
             return parentValue == null ? local : parentValue.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentValue == null ? p : parentValue.InverseTransformPoint(p);
@@ -199,91 +188,10 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * d;
         }
 
-        public Vector3 TransformVector(Vector3 v)
+        /// <summary>Turns about the axis in local space.</summary>
+        public void Rotate(Vector3 axis, float angle)
         {
-            return TransformPoint(v) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotationValue = localRotationValue * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.Self)
-            {
-                localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis);
-            }
-            else
-            {
-                rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-            }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 0f)
-            {
-                rotation = Quaternion.LookRotation(d, worldUp);
-            }
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
+            localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis);
         }
 
         /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
@@ -299,18 +207,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public int GetSiblingIndex()
@@ -337,14 +233,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
         }
     }
 
@@ -403,16 +291,6 @@ namespace UnityEngine
                     pr.height * (anchorMax.y - anchorMin.y) + sizeDelta.y);
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Bounds: an axis-aligned box (center, extents) with containment, growth, overlap and ray tests.
+// Stand-in for Unity's Bounds: an axis-aligned box (center, extents) with min/max edges and Encapsulate.
 using System;
 using System.Runtime.Serialization;
 
@@ -39,83 +39,6 @@ namespace UnityEngine
             Encapsulate(bounds.center - bounds.extents);
             Encapsulate(bounds.center + bounds.extents);
         }
-
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            m_Extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            m_Extents += amount * 0.5f;
-        }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
-            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        /// <summary>The point of the box nearest to point (point itself when inside).</summary>
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        /// <summary>Slab test; distance is where the ray enters the box (0 when it starts inside).</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            float tMin = 0f;
-            float tMax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Mathf.Abs(d[i]) < 1E-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float inv = 1f / d[i];
-                float t1 = (lo[i] - o[i]) * inv;
-                float t2 = (hi[i] - o[i]) * inv;
-                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                tMin = Mathf.Max(tMin, t1);
-                tMax = Mathf.Min(tMax, t2);
-                if (tMin > tMax)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            distance = tMin;
-            return true;
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
         public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
         public override bool Equals(object other) { return other is Bounds b && Equals(b); }

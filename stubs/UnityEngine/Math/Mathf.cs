@@ -5,9 +5,6 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = MathF.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -16,43 +13,19 @@ namespace UnityEngine
         public static float Cos(float f) { return MathF.Cos(f); }
         public static float Tan(float f) { return MathF.Tan(f); }
         public static float Asin(float f) { return MathF.Asin(f); }
-        public static float Acos(float f) { return MathF.Acos(f); }
-        public static float Atan(float f) { return MathF.Atan(f); }
         public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
         public static float Sqrt(float f) { return MathF.Sqrt(f); }
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int value) { return Math.Abs(value); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) { return 0f; }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) { if (values[i] < m) { m = values[i]; } }
-            return m;
-        }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0) { return 0f; }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) { if (values[i] > m) { m = values[i]; } }
-            return m;
-        }
-
         public static float Pow(float f, float p) { return MathF.Pow(f, p); }
-        public static float Exp(float power) { return MathF.Exp(power); }
         public static float Log(float f) { return MathF.Log(f); }
-        public static float Log(float f, float p) { return MathF.Log(f, p); }
-        public static float Log10(float f) { return MathF.Log10(f); }
-        public static float Ceil(float f) { return MathF.Ceiling(f); }
         public static float Floor(float f) { return MathF.Floor(f); }
         /// <summary>Rounds half to even, as Unity does.</summary>
         public static float Round(float f) { return MathF.Round(f); }
-        public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
         public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
         public static int RoundToInt(float f) { return (int)MathF.Round(f); }
         /// <summary>1 for zero or positive, -1 for negative.</summary>
@@ -80,20 +53,6 @@ namespace UnityEngine
         }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f) { delta -= 360f; }
-            return a + delta * Clamp01(t);
-        }
-
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b) { return Clamp01((value - a) / (b - a)); }
-            return 0f;
-        }
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
@@ -109,46 +68,9 @@ namespace UnityEngine
             return MoveTowards(current, target, maxDelta);
         }
 
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
-        /// <summary>Critically damped spring towards target (Game Programming Gems 4 form, as Unity uses).
-        /// Unity's shorter overloads default deltaTime to Time.deltaTime; here it is passed explicitly.</summary>
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
         public static float Repeat(float t, float length)
         {
             return Clamp(t - Floor(t / length) * length, 0f, length);
-        }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
         }
 
         /// <summary>Shortest signed difference from current to target in degrees, in [-180, 180].</summary>

@@ -9,8 +9,6 @@ namespace UnityEngine
     [DataContract]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1E-06f;
-
         [DataMember] public float x;
         [DataMember] public float y;
         [DataMember] public float z;
@@ -25,44 +23,6 @@ namespace UnityEngine
         }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
-        public Quaternion normalized { get { return Normalize(this); } }
-
-        public void Normalize() { this = Normalize(this); }
 
         /// <summary>Unit quaternion; a (near) zero quaternion gives identity, as in Unity.</summary>
         public static Quaternion Normalize(Quaternion q)
@@ -204,27 +164,6 @@ namespace UnityEngine
             return AngleAxis(Vector3.Angle(from, to), axis);
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f) { q = new Quaternion(-q.x, -q.y, -q.z, -q.w); }
-            angle = 2f * MathF.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = MathF.Sqrt(1f - q.w * q.w);
-            if (s < 1E-06f)
-            {
-                axis = Vector3.right;
-            }
-            else
-            {
-                axis = new Vector3(q.x / s, q.y / s, q.z / s);
-            }
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float sqr = Dot(rotation, rotation);
@@ -233,13 +172,6 @@ namespace UnityEngine
         }
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-
-        /// <summary>Angle in degrees between two rotations, 0..180.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
@@ -261,20 +193,11 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
         /// <summary>Component lerp along the shorter way, normalized.</summary>
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) { return to; }
-            return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
         }
 
         /// <summary>Applies rhs first, then lhs.</summary>
@@ -301,8 +224,6 @@ namespace UnityEngine
         }
 
         /// <summary>True when the rotations are (nearly) the same, as Unity compares them.</summary>
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 1f - kEpsilon; }
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 
         public bool Equals(Quaternion other) { return x == other.x && y == other.y && z == other.z && w == other.w; }
         public override bool Equals(object other) { return other is Quaternion q && Equals(q); }

@@ -9,7 +9,6 @@ namespace UnityEngine
         private static uint s1;
         private static uint s2;
         private static uint s3;
-        private static int lastSeed;
 
         static Random()
         {
@@ -19,18 +18,10 @@ namespace UnityEngine
         /// <summary>Restarts the sequence from the seed; the same seed gives the same numbers.</summary>
         public static void InitState(int seed)
         {
-            lastSeed = seed;
             s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;
             s2 = s1 * 1812433253u + 1u;
             s3 = s2 * 1812433253u + 1u;
-        }
-
-        /// <summary>The last seed given (setting it calls InitState).</summary>
-        public static int seed
-        {
-            get { return lastSeed; }
-            set { InitState(value); }
         }
 
         private static uint NextUInt()
@@ -93,35 +84,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        /// <summary>A point on the sphere of radius 1.</summary>
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = insideUnitSphere;
-                    float sqr = p.sqrMagnitude;
-                    if (sqr > 1E-06f) { return p / MathF.Sqrt(sqr); }
-                }
-            }
-        }
-
-        /// <summary>A uniformly distributed random rotation.</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value;
-                float u2 = value * 2f * Mathf.PI;
-                float u3 = value * 2f * Mathf.PI;
-                float a = MathF.Sqrt(1f - u1);
-                float b = MathF.Sqrt(u1);
-                return new Quaternion(a * MathF.Sin(u2), a * MathF.Cos(u2), b * MathF.Sin(u3), b * MathF.Cos(u3));
-            }
-        }
-
-        public static Quaternion rotationUniform { get { return rotation; } }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Collider: the base of every collider shape; it can be enabled, be a
-// trigger, report its world bounds and the Rigidbody it belongs to (the nearest one up the
-// hierarchy), and gives the physics step its world-space box or sphere.
+// trigger, report the Rigidbody it belongs to (the nearest one up the hierarchy), and gives the
+// physics step its world-space box or sphere.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -24,12 +24,6 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody
         {
             get { return GetComponentInParent<Rigidbody>(); }
-        }
-
-        /// <summary>World axis-aligned bounds of the shape.</summary>
-        public Bounds bounds
-        {
-            get { return BuildShape().Aabb(); }
         }
 
         /// <summary>The shape in world space: a unit box unless a subclass says otherwise.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Collision: what OnCollisionEnter/Stay/Exit receive — the other body or
-// collider, the contact points, the relative velocity of the other side and the impulse applied.
+// collider, the contact points and the relative velocity of the other side.
 namespace UnityEngine
 {
     public class Collision
@@ -8,7 +8,6 @@ namespace UnityEngine
         internal Rigidbody m_Rigidbody;
         internal ContactPoint[] m_Contacts = new ContactPoint[0];
         internal Vector3 m_RelativeVelocity;
-        internal Vector3 m_Impulse;
 
         /// <summary>The other collider (the first one touched, for a body with several).</summary>
         public Collider collider
@@ -28,11 +27,6 @@ namespace UnityEngine
             get { return m_Rigidbody != null ? m_Rigidbody.gameObject : (m_Collider != null ? m_Collider.gameObject : null); }
         }
 
-        public Transform transform
-        {
-            get { return m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider != null ? m_Collider.transform : null); }
-        }
-
         public ContactPoint[] contacts
         {
             get { return m_Contacts; }
@@ -42,12 +36,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity
         {
             get { return m_RelativeVelocity; }
-        }
-
-        /// <summary>Total impulse (N·s) the contact applied in this step.</summary>
-        public Vector3 impulse
-        {
-            get { return m_Impulse; }
         }
     }
 }

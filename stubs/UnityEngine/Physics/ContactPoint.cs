@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         internal Vector3 m_Point;
         internal Vector3 m_Normal;
-        internal Collider m_ThisCollider;
-        internal Collider m_OtherCollider;
 
         public Vector3 point
         {
@@ -17,16 +15,6 @@ namespace UnityEngine
         public Vector3 normal
         {
             get { return m_Normal; }
-        }
-
-        public Collider thisCollider
-        {
-            get { return m_ThisCollider; }
-        }
-
-        public Collider otherCollider
-        {
-            get { return m_OtherCollider; }
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's LayerMask: a 32-bit set of layers that converts to and from int, and the
-// table of layer names (Unity's built-in ones, plus user layers 8..31 that the host names with
-// SetLayerName or that an unknown name claims on first look-up).
+// table of layer names (Unity's built-in ones, plus user layers 8..31 that an unknown name claims
+// on first look-up).
 namespace UnityEngine
 {
     public struct LayerMask
@@ -36,32 +36,6 @@ namespace UnityEngine
             n[4] = "Water";
             n[5] = "UI";
             return n;
-        }
-
-        /// <summary>Host set-up: names a user layer (8..31), as a project's tag manager would.</summary>
-        public static void SetLayerName(int layer, string layerName)
-        {
-            if (layer < 8 || layer > 31)
-            {
-                throw new System.ArgumentOutOfRangeException("layer", "user layers are 8..31");
-            }
-            for (int i = 8; i < 32; i++)
-            {
-                if (names[i] == layerName)
-                {
-                    names[i] = null;
-                }
-            }
-            names[layer] = string.IsNullOrEmpty(layerName) ? null : layerName;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31)
-            {
-                return string.Empty;
-            }
-            return names[layer] ?? string.Empty;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
-// Stand-in for Unity's Physics: gravity, the layer collision matrix and ignored collider pairs,
-// ray / box-sweep / sphere queries against the colliders' boxes and spheres with layer masks, and
-// Simulate(step), which the frame loop calls once per fixed step.
+// Stand-in for Unity's Physics: gravity, ray / box-sweep / sphere queries against the colliders'
+// boxes and spheres with layer masks, and Simulate(step), which the frame loop calls once per
+// fixed step.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,33 +31,6 @@ namespace UnityEngine
         public static void Simulate(float step)
         {
             PhysicsWorld.Step(step);
-        }
-
-        /// <summary>Makes queries see the transforms as they are now (they are otherwise synced
-        /// at each step, at the first query of a frame and when objects were created).</summary>
-        public static void SyncTransforms()
-        {
-            PhysicsWorld.Invalidate();
-        }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            PhysicsWorld.IgnorePair(collider1, collider2, ignore);
-        }
-
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-        {
-            return PhysicsWorld.IsPairIgnored(collider1, collider2);
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            PhysicsWorld.IgnoreLayers(layer1, layer2, ignore);
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return PhysicsWorld.AreLayersIgnored(layer1, layer2);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

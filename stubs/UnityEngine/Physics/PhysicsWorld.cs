@@ -19,9 +19,6 @@ namespace UnityEngine
             get { return 2f * restGap; }
         }
 
-        private static readonly uint[] ignoredLayers = new uint[32];
-        private static readonly HashSet<long> ignoredPairs = new HashSet<long>();
-
         private static Dictionary<long, TriggerPair> triggerPairs = new Dictionary<long, TriggerPair>();
         private static Dictionary<long, ContactPair> contactPairs = new Dictionary<long, ContactPair>();
         private static int stepIndex;
@@ -45,8 +42,6 @@ namespace UnityEngine
             public List<ContactPoint> contacts = new List<ContactPoint>();
             /// <summary>Velocity of B relative to A before the contact.</summary>
             public Vector3 relativeVelocity;
-            /// <summary>Impulse applied to A.</summary>
-            public Vector3 impulse;
         }
 
         private sealed class BodyState
@@ -74,71 +69,17 @@ namespace UnityEngine
             return (x << 32) ^ (y & 0xffffffffL);
         }
 
-        public static void IgnorePair(Collider a, Collider b, bool ignore)
-        {
-            if (a == null || b == null)
-            {
-                return;
-            }
-            long key = PairKey(a, b);
-            if (ignore)
-            {
-                ignoredPairs.Add(key);
-            }
-            else
-            {
-                ignoredPairs.Remove(key);
-            }
-        }
-
-        public static bool IsPairIgnored(Collider a, Collider b)
-        {
-            return a != null && b != null && ignoredPairs.Contains(PairKey(a, b));
-        }
-
-        public static void IgnoreLayers(int layer1, int layer2, bool ignore)
-        {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-            {
-                return;
-            }
-            if (ignore)
-            {
-                ignoredLayers[layer1] |= 1u << layer2;
-                ignoredLayers[layer2] |= 1u << layer1;
-            }
-            else
-            {
-                ignoredLayers[layer1] &= ~(1u << layer2);
-                ignoredLayers[layer2] &= ~(1u << layer1);
-            }
-        }
-
-        public static bool AreLayersIgnored(int layer1, int layer2)
-        {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-            {
-                return false;
-            }
-            return (ignoredLayers[layer1] & (1u << layer2)) != 0;
-        }
-
         // ---- queries --------------------------------------------------------------------
 
         /// <summary>
         /// The colliders' shapes as of the last sync, the way Unity's physics scene sees them
         /// when transforms are not synced on every query: a sync happens at each step, at the
         /// first query of a frame, when new objects exist since the last sync (a fresh Object's
-        /// id tells), and on Physics.SyncTransforms.
+        /// id tells).
         /// </summary>
         private static List<PhysicsShape> synced;
         private static int syncedFrame = -1;
         private static int lastProbeId;
-
-        public static void Invalidate()
-        {
-            synced = null;
-        }
 
         private static bool ObjectsCreated()
         {
@@ -698,10 +639,6 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (AreLayersIgnored(a.collider.gameObject.layer, b.collider.gameObject.layer) || IsPairIgnored(a.collider, b.collider))
-                    {
-                        continue;
-                    }
                     if (!trigger && a.body != null && b.body != null && jointedBodies.Contains(PairKey(a.body, b.body)))
                     {
                         continue;
@@ -742,8 +679,6 @@ namespace UnityEngine
             public Vector3 normal;
             public Vector3[] points;
             public float[] applied;
-            public ContactPair pair;
-            public bool flipped;
         }
 
         /// <summary>Pushes a touching pair apart and records its points for the solve and the messages.</summary>
@@ -798,8 +733,6 @@ namespace UnityEngine
             int extra = points.Count > 1 ? 1 : 0;
             constraint.points = new Vector3[points.Count + extra];
             constraint.applied = new float[points.Count + extra];
-            constraint.pair = pair;
-            constraint.flipped = flipped;
             Vector3 centre = Vector3.zero;
             for (int i = 0; i < points.Count; i++)
             {
@@ -809,8 +742,6 @@ namespace UnityEngine
                 ContactPoint cp = new ContactPoint();
                 cp.m_Point = q;
                 cp.m_Normal = n;
-                cp.m_ThisCollider = flipped ? b.collider : a.collider;
-                cp.m_OtherCollider = flipped ? a.collider : b.collider;
                 pair.contacts.Add(cp);
             }
             constraint.points[0] = extra > 0 ? centre : constraint.points[0];
@@ -864,7 +795,6 @@ namespace UnityEngine
                             b.velocity -= impulse * invB;
                             b.angularVelocity -= Vector3.Cross(rB, impulse) * invIB;
                         }
-                        c.pair.impulse += c.flipped ? -impulse : impulse;
                     }
                 }
             }
@@ -967,7 +897,6 @@ namespace UnityEngine
             collision.m_Collider = forA ? pair.colliderB : pair.colliderA;
             collision.m_Rigidbody = forA ? pair.bodyB : pair.bodyA;
             collision.m_RelativeVelocity = forA ? pair.relativeVelocity : -pair.relativeVelocity;
-            collision.m_Impulse = forA ? pair.impulse : -pair.impulse;
             if (withContacts)
             {
                 ContactPoint[] points = new ContactPoint[pair.contacts.Count];
@@ -976,9 +905,6 @@ namespace UnityEngine
                     ContactPoint cp = pair.contacts[i];
                     if (!forA)
                     {
-                        Collider own = cp.m_ThisCollider;
-                        cp.m_ThisCollider = cp.m_OtherCollider;
-                        cp.m_OtherCollider = own;
                         cp.m_Normal = -cp.m_Normal;
                     }
                     points[i] = cp;

@@ -35,19 +35,5 @@ namespace UnityEngine
         {
             get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
         }
-
-        /// <summary>The hit body's transform, or the collider's when it has no body.</summary>
-        public Transform transform
-        {
-            get
-            {
-                Rigidbody body = rigidbody;
-                if (body != null)
-                {
-                    return body.transform;
-                }
-                return m_Collider != null ? m_Collider.transform : null;
-            }
-        }
     }
 }

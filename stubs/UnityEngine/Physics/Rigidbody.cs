@@ -110,7 +110,6 @@ namespace UnityEngine
             get { return transform.position + transform.rotation * centerOfMass; }
         }
 
-
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             switch (mode)
@@ -219,12 +218,6 @@ namespace UnityEngine
             pendingAngAccel = Vector3.zero;
             pendingAngImpulse = Vector3.zero;
             pendingAngDeltaV = Vector3.zero;
-        }
-
-        /// <summary>Whether the step moves this body by its velocity (not kinematic).</summary>
-        internal bool IsDynamic
-        {
-            get { return !m_IsKinematic; }
         }
 
         internal float InverseMass

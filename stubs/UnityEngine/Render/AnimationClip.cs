@@ -46,17 +46,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Adds an event to the clip.</summary>
-        public void AddEvent(AnimationEvent evt)
-        {
-            if (evt == null)
-            {
-                throw new System.ArgumentNullException("evt");
-            }
-            clipEvents.Add(evt);
-            SortEvents();
-        }
-
         internal List<AnimationEvent> EventList
         {
             get { return clipEvents; }

@@ -108,7 +108,7 @@ namespace UnityEngine
             GoTo(found, normalizedTime);
         }
 
-        /// <summary>The current state of the layer: its hashes, length and normalized time.</summary>
+        /// <summary>The current state of the layer: its path hash and length.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Track(this);
@@ -117,12 +117,7 @@ namespace UnityEngine
             {
                 return default(AnimatorStateInfo);
             }
-            float length = StateLength();
-            return new AnimatorStateInfo(
-                StringToHash(LayerName + "." + stateName),
-                StringToHash(stateName),
-                length,
-                length > 0f ? stateTime / length : 0f);
+            return new AnimatorStateInfo(StringToHash(LayerName + "." + stateName), StateLength());
         }
 
         private void GoTo(string name, float normalizedTime)

@@ -1,17 +1,16 @@
 // Stand-in for Unity's AudioSource: makes no sound; keeps its clip and plays it on the unscaled
-// clock (audio ignores Time.timeScale) until the clip's length has passed, unless it loops.
+// clock (audio ignores Time.timeScale) until the clip's length has passed.
 using UnityEngine;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// A sound player. It is playing from Play() until its clip's length has passed (forever when
-    /// looping), and while any PlayOneShot clip still runs. Disabling it stops it.
+    /// A sound player. It is playing from Play() until its clip's length has passed, and while any
+    /// PlayOneShot clip still runs. Disabling it stops it.
     /// </summary>
     public class AudioSource : Behaviour
     {
         private AudioClip sourceClip;
-        private bool looping;
         private bool playing;
         private float playStart;
         private float oneShotsEnd = float.NegativeInfinity;
@@ -21,13 +20,6 @@ namespace UnityEngine
         {
             get { return sourceClip; }
             set { sourceClip = value; }
-        }
-
-        /// <summary>When true, Play() keeps playing the clip until stopped.</summary>
-        public bool loop
-        {
-            get { return looping; }
-            set { looping = value; }
         }
 
         /// <summary>True while the clip or a one-shot clip is playing.</summary>
@@ -49,7 +41,7 @@ namespace UnityEngine
                     {
                         playing = false;
                     }
-                    else if (!looping && now - playStart >= sourceClip.length)
+                    else if (now - playStart >= sourceClip.length)
                     {
                         playing = false;
                     }

@@ -39,11 +39,5 @@ namespace UnityEngine
                 points[i] = positions[i];
             }
         }
-
-        /// <summary>The point at the index.</summary>
-        public Vector3 GetPosition(int index)
-        {
-            return points[index];
-        }
     }
 }

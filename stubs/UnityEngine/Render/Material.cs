@@ -27,13 +27,6 @@ namespace UnityEngine
             name = source.name;
         }
 
-        /// <summary>The shader used by the material.</summary>
-        public Shader shader
-        {
-            get { return materialShader; }
-            set { materialShader = value; }
-        }
-
         /// <summary>The main colour ("_Color").</summary>
         public Color color
         {

@@ -39,13 +39,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>All shared materials; reading gives a copy of the array, as Unity does.</summary>
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])sharedMaterialList.Clone(); }
-            set { sharedMaterialList = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
         /// <summary>
         /// The first material, copied for this renderer on first use, so changes to it leave the
         /// shared asset alone. Null when the renderer has no material.

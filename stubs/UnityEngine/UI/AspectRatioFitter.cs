@@ -22,16 +22,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private float m_AspectRatio = 1f;
 
-        public AspectMode aspectMode
-        {
-            get { return m_AspectMode; }
-            set
-            {
-                m_AspectMode = value;
-                UpdateRect();
-            }
-        }
-
         /// <summary>Width divided by height.</summary>
         public float aspectRatio
         {

@@ -1,12 +1,12 @@
-// Stand-in for Unity's UI Button: a click (left pointer click or submit) runs onClick, but only
-// while the button is active in the hierarchy, enabled and interactable.
+// Stand-in for Unity's UI Button: a left pointer click runs onClick, but only while the button is
+// active in the hierarchy, enabled and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -38,11 +38,6 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             Press();
         }
     }

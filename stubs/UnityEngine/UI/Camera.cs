@@ -21,9 +21,6 @@ namespace UnityEngine
         private float m_FarClipPlane = 1000f;
 
         [SerializeField]
-        private float m_Depth;
-
-        [SerializeField]
         private int m_CullingMask = -1;
 
         [SerializeField]
@@ -80,23 +77,10 @@ namespace UnityEngine
             set { m_FieldOfView = value; }
         }
 
-        public float nearClipPlane
-        {
-            get { return m_NearClipPlane; }
-            set { m_NearClipPlane = value; }
-        }
-
         public float farClipPlane
         {
             get { return m_FarClipPlane; }
             set { m_FarClipPlane = value; }
-        }
-
-        /// <summary>Drawing order: cameras with a greater depth draw later.</summary>
-        public float depth
-        {
-            get { return m_Depth; }
-            set { m_Depth = value; }
         }
 
         public int cullingMask

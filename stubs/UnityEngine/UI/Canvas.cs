@@ -47,20 +47,6 @@ namespace UnityEngine
             set { m_Camera = value; }
         }
 
-        /// <summary>Distance of a ScreenSpaceCamera canvas in front of its camera.</summary>
-        public float planeDistance
-        {
-            get { return m_PlaneDistance; }
-            set { m_PlaneDistance = value; }
-        }
-
-        /// <summary>Screen pixels per canvas unit.</summary>
-        public float scaleFactor
-        {
-            get { return m_ScaleFactor; }
-            set { m_ScaleFactor = value > 0f ? value : m_ScaleFactor; }
-        }
-
         /// <summary>A nested canvas draws with its own sorting only when this is set.</summary>
         public bool overrideSorting
         {
@@ -93,24 +79,6 @@ namespace UnityEngine
                     }
                 }
                 return true;
-            }
-        }
-
-        /// <summary>The top-most canvas above (or this one).</summary>
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null)
-                    {
-                        root = c;
-                    }
-                }
-                return root;
             }
         }
 

@@ -20,10 +20,5 @@ namespace UnityEngine
         {
             tint.a = alpha;
         }
-
-        public float GetAlpha()
-        {
-            return tint.a;
-        }
     }
 }

@@ -37,19 +37,8 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        private readonly EventSystem eventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            this.eventSystem = eventSystem;
-        }
-
-        /// <summary>Set by a handler that consumed the event.</summary>
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
         }
     }
 
@@ -57,9 +46,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -106,10 +93,5 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler
     {
         void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
     }
 }

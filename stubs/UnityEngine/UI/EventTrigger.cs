@@ -12,23 +12,11 @@ namespace UnityEngine.EventSystems
         PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
-        PointerClick = 4,
-        Drag = 5,
-        Drop = 6,
-        Scroll = 7,
-        UpdateSelected = 8,
-        Select = 9,
-        Deselect = 10,
-        Move = 11,
-        InitializePotentialDrag = 12,
-        BeginDrag = 13,
-        EndDrag = 14,
-        Submit = 15,
-        Cancel = 16
+        PointerClick = 4
     }
 
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler,
-        IPointerUpHandler, IPointerClickHandler, IDragHandler, ISubmitHandler
+        IPointerUpHandler, IPointerClickHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -94,16 +82,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             Execute(EventTriggerType.PointerClick, eventData);
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.Drag, eventData);
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Execute(EventTriggerType.Submit, eventData);
         }
     }
 }

@@ -10,31 +10,11 @@ namespace UnityEngine.UI
         [SerializeField]
         private Color m_Color = Color.white;
 
-        [System.NonSerialized]
-        private CanvasRenderer m_CanvasRenderer;
-
         /// <summary>The element's own colour (the CanvasRenderer's colour multiplies it).</summary>
         public virtual Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
-        }
-
-        /// <summary>The CanvasRenderer on the same object, added if it is missing.</summary>
-        public CanvasRenderer canvasRenderer
-        {
-            get
-            {
-                if (m_CanvasRenderer == null || m_CanvasRenderer.gameObject != gameObject)
-                {
-                    m_CanvasRenderer = GetComponent<CanvasRenderer>();
-                    if (m_CanvasRenderer == null)
-                    {
-                        m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
-                    }
-                }
-                return m_CanvasRenderer;
-            }
         }
 
         public RectTransform rectTransform

@@ -56,12 +56,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         /// <summary>Raised with the text when the user finishes editing.</summary>
         public SubmitEvent onEndEdit
         {

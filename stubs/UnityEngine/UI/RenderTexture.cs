@@ -8,11 +8,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
-
-        /// <summary>Bits of the depth buffer (0, 16 or 24).</summary>
-        public int depth { get; set; }
 
         /// <summary>The target that rendering and ReadPixels use; null means the screen.</summary>
         public static RenderTexture active { get; set; }

@@ -19,13 +19,6 @@ namespace UnityEngine.UI
             set { m_Content = value; }
         }
 
-        /// <summary>The visible area; the scroll rect's own rect when none is set.</summary>
-        public RectTransform viewport
-        {
-            get { return m_Viewport; }
-            set { m_Viewport = value; }
-        }
-
         private RectTransform viewRect
         {
             get { return m_Viewport != null ? m_Viewport : transform as RectTransform; }

@@ -5,16 +5,12 @@ namespace UnityEngine
     public enum TextureWrapMode
     {
         Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3
+        Clamp = 1
     }
 
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 
     public abstract class Texture : Object

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Texture2D and TextureFormat: an image kept in memory as pixels (bottom row
-// first) with a pixel format; pixels can be read and written as colours or raw bytes, and ReadPixels
+// first) with a pixel format; pixels are read as colours and loaded from raw bytes, and ReadPixels
 // copies from the renderer, which draws nothing, so it reads black.
 using System;
 
@@ -56,11 +56,6 @@ namespace UnityEngine
             set { throw new NotSupportedException("Setting height is not supported."); }
         }
 
-        public TextureFormat format
-        {
-            get { return m_Format; }
-        }
-
         private int BytesPerPixel
         {
             get { return m_Format == TextureFormat.RGB24 ? 3 : 4; }
@@ -88,50 +83,6 @@ namespace UnityEngine
         {
             CheckReadable();
             return (Color32[])m_Pixels.Clone();
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            CheckReadable();
-            if (colors == null || colors.Length < m_Pixels.Length)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            for (int i = 0; i < m_Pixels.Length; i++)
-            {
-                m_Pixels[i] = Store(colors[i]);
-            }
-        }
-
-        public Color[] GetPixels()
-        {
-            CheckReadable();
-            Color[] colors = new Color[m_Pixels.Length];
-            for (int i = 0; i < colors.Length; i++)
-            {
-                Color32 c = m_Pixels[i];
-                colors[i] = new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-            }
-            return colors;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            CheckReadable();
-            if (colors == null || colors.Length < m_Pixels.Length)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            for (int i = 0; i < m_Pixels.Length; i++)
-            {
-                Color c = colors[i];
-                m_Pixels[i] = Store(new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)));
-            }
-        }
-
-        private static byte ToByte(float value)
-        {
-            return (byte)Mathf.Round(Mathf.Clamp01(value) * 255f);
         }
 
         /// <summary>
@@ -197,46 +148,6 @@ namespace UnityEngine
                         break;
                 }
             }
-        }
-
-        /// <summary>The pixels as bytes in the texture's format, bottom row first.</summary>
-        public byte[] GetRawTextureData()
-        {
-            CheckReadable();
-            int bpp = BytesPerPixel;
-            byte[] data = new byte[m_Pixels.Length * bpp];
-            for (int i = 0; i < m_Pixels.Length; i++)
-            {
-                Color32 c = m_Pixels[i];
-                int o = i * bpp;
-                switch (m_Format)
-                {
-                    case TextureFormat.RGB24:
-                        data[o] = c.r;
-                        data[o + 1] = c.g;
-                        data[o + 2] = c.b;
-                        break;
-                    case TextureFormat.RGBA32:
-                        data[o] = c.r;
-                        data[o + 1] = c.g;
-                        data[o + 2] = c.b;
-                        data[o + 3] = c.a;
-                        break;
-                    case TextureFormat.ARGB32:
-                        data[o] = c.a;
-                        data[o + 1] = c.r;
-                        data[o + 2] = c.g;
-                        data[o + 3] = c.b;
-                        break;
-                    case TextureFormat.BGRA32:
-                        data[o] = c.b;
-                        data[o + 1] = c.g;
-                        data[o + 2] = c.r;
-                        data[o + 3] = c.a;
-                        break;
-                }
-            }
-            return data;
         }
 
         /// <summary>
