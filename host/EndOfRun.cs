@@ -1,7 +1,7 @@
 // The end of the run: the game over, leaderboard and share screens' parts, the photo prefab, the
 // replay recorder and small debug components in the main scene; in Stunt Zero the level timer, the
-// scripted intro and outro with their people, a game-over area and a goal whose completion ends
-// the run.
+// scripted intro and outro with their people, game-over areas (the ramp's edge and below the
+// whole level) and a goal whose completion ends the run.
 using Crossing.Interface;
 using Crossing.Levels;
 using Crossing.Levels.Dialogs;
@@ -134,6 +134,7 @@ namespace Crossing.Host
             Person<Pedestrian>("Judge", outro.transform, new Vector3(-5f, 0f, 8f), null);
 
             Trigger("Ramp edge", level, new Vector3(27f, 0f, 60f), new Vector3(6f, 4f, 100f)).AddComponent<GameOverArea>().Reason = "Off the edge";
+            Trigger("Below the level", level, new Vector3(0f, -30f, 0f), new Vector3(10000f, 10f, 10000f)).AddComponent<GameOverArea>().Reason = "Off the edge";
 
             GameObject trophy = Make.Object("Trophy", level, new Vector3(-12f, 0f, 60f));
             Make.Add<Coin>(Trigger("Cup", trophy.transform, Vector3.zero, new Vector3(4f, 3f, 4f)), c => c.Coins = 25);
