@@ -49,7 +49,7 @@ namespace Crossing
 
 		private void Update()
 		{
-			if (!source.isPlaying)
+			if (!source.isPlaying && Playlist.Count > 0)
 			{
 				int currentClip = Playlist.IndexOf(source.clip);
 				int next = ((currentClip + 1) % Playlist.Count);

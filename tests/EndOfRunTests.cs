@@ -196,16 +196,15 @@ namespace Crossing.Tests
             ShareScreen share = Screen<ShareScreen>(30);
             Game.Do("seconds 1");
             ScorePhoto[] photos = share.PhotoParent.GetComponentsInChildren<ScorePhoto>();
-            Assert.Equal(2, photos.Length);
-            Assert.All(photos, p => Assert.Equal("Hurr Durr Durr", p.Text.text));
-            Assert.True(Game.Log.Any(l => l.Contains("Not Recording?")), "the game over clip had no recorder left");
+            Assert.Equal(new[] { "Hurr Durr Durr", "Hurr Durr Durr", "Wasted" }, photos.Select(p => p.Text.text).OrderBy(t => t));
+            Assert.DoesNotContain("Not Recording?", Game.Log);
             Assert.True(share.PhotoLeftButton.gameObject.activeSelf && share.PhotoRightButton.gameObject.activeSelf);
 
-            Transform top = share.PhotoParent.GetChild(1);
+            Transform top = share.PhotoParent.GetChild(2);
             Game.Do("click PhotoLeftButton", "frames 15");
             Assert.Same(top, share.PhotoParent.GetChild(0));
             Game.Do("click PhotoRightButton", "frames 15");
-            Assert.Same(top, share.PhotoParent.GetChild(1));
+            Assert.Same(top, share.PhotoParent.GetChild(2));
 
             Game.Do("click SaveButton");
             ScorePhoto saving = top.GetComponent<ScorePhoto>();
@@ -329,6 +328,11 @@ namespace Crossing.Tests
             Assert.Same(music, UnityEngine.Object.FindObjectsOfType<MusicPlayer>().Single());
             Assert.Same(music, MusicPlayer.Instance);
             Assert.True(source.isPlaying);
+
+            music.Playlist.Clear();
+            Game.Do("frames 20");
+            Assert.False(source.isPlaying);
+            Assert.DoesNotContain(Game.Log, l => l.StartsWith("DivideByZeroException"));
         }
 
         private static List<string> Listen(AudioSource source, int songs)

@@ -85,10 +85,12 @@ namespace Crossing.Tests
         [InlineData("1.4.0", false)]
         [InlineData("1.10.0", false)]
         [InlineData("1.4", false)]
+        [InlineData("1.3.9-beta", false)]
         public void UpdateButtonShowsOnlyWhenTheServerVersionIsNewer(string version, bool shown)
         {
             Boot(version: version);
             Assert.Equal(shown, Screen<MainScreen>().UpdateParent.activeSelf);
+            Assert.Equal("MORE GAMES", Label(Screen<MainScreen>().LinkButton));
         }
 
         [Fact]
@@ -255,6 +257,30 @@ namespace Crossing.Tests
         }
 
         [Fact]
+        public void ABuyWithoutADataServiceOrWhoseRefreshFailsGivesTheButtonsBack()
+        {
+            Boot();
+            Go<LevelsScreen>("click PlayButton");
+            Go<ChooseAttachmentScreen>("click HatButton");
+            Game.Do("click NextButton", "frames 30", "click NextButton", "frames 30");
+            ChooseAttachmentScreen hats = Screen<ChooseAttachmentScreen>();
+            ServiceManager.Instance.DataService = null;
+            Game.Do("click BuyButton");
+            Assert.True(Game.RunUntil(() => hats.PlayButton.interactable && hats.BackButton.interactable, 60));
+            ServiceManager.Instance.DataService = Service;
+
+            Go<LevelsScreen>("click BackButton");
+            Go<ChooseCarScreen>("click CarButton");
+            Game.Do("click RightButton", "frames 15");
+            ChooseCarScreen cars = Screen<ChooseCarScreen>();
+            // The server loses the session, so the purchase and the refresh after it fail.
+            Application.persistentDataPath = System.IO.Path.Combine(Application.persistentDataPath, "elsewhere");
+            Game.Do("click BuyButton");
+            Assert.True(Game.RunUntil(() => cars.NextButton.interactable && cars.BackButton.interactable, 60));
+            Assert.Equal("BUY", Label(cars.BuyButton));
+        }
+
+        [Fact]
         public void HatPlayIsAllowedOnlyWithNoHatOrAnOwnedOneAndAnUnpaidHatIsNotWorn()
         {
             Boot();
@@ -266,6 +292,11 @@ namespace Crossing.Tests
             {
                 Game.Do(i > 0 ? "click NextButton" : "frames 1", "frames 30");
                 Assert.Equal(expected[i], hats.AttachmentNameText.text + ":" + hats.PlayButton.interactable);
+                if (i == 1)
+                {
+                    // A hat without a body is thrown off and later pushed no more.
+                    PlayerMenuSpawn.Instances.Find(s => s.AttachmentSpawn).Car.Attachments[AttachmentSlot.Hat].Rigidbody = null;
+                }
             }
 
             Go<LevelsScreen>("click BackButton");

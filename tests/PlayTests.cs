@@ -271,6 +271,10 @@ namespace Crossing.Tests
             Assert.Equal(LevelScore.Instance.Score.ToString(), Text("ScoreText"));
             Assert.Equal((500 + LevelScore.Instance.Coins).ToString(), Text("CurrencyText"));
             Assert.Equal(LevelScore.Instance.InterpolatedChaos, Crossing.Host.Program.Find<RectTransform>("ChaosFill").localScale.x, 3);
+
+            Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<ScoreEffect>().Length == 0, 200));
+            EffectInterface.Instance.Score(car.transform.position, "+1");
+            Assert.Equal(1f, Object.FindObjectOfType<ScoreEffect>().GetComponent<CanvasRenderer>().GetColor().a);
         }
 
         [Fact]

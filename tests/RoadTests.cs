@@ -154,6 +154,9 @@ namespace Crossing.Tests
             Game.Do("pointer Steering up", "tilt 0 0 0", "pointer Gas up", "pointer Brake enter", "pointer Brake down");
             Assert.True(Game.RunUntil(() => Car.CarController.reversing, 400), "brakes to a stop, then reverses");
             Assert.True(ControlButton.Brake);
+            Host.Program.Find<UnityEngine.UI.Button>("Brake").interactable = false;
+            Game.Do("pointer Brake up");
+            Assert.False(ControlButton.Brake, "a release lets go of a button that went off while held");
         }
 
         [Fact]

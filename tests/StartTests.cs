@@ -35,6 +35,16 @@ namespace Crossing.Tests
             Assert.Equal(username, service.Username);
             Assert.DoesNotContain(Game.Log, l => l.Contains("ea=register"));
             Assert.Contains(Game.Log, l => l.Contains("ea=login"));
+
+            LocalStore.Password = "not-the-password";
+            LocalStore.Save();
+            Game.Start(data);
+            Assert.True(Game.RunUntil(() => GameMenu.Instance.CurrentScreen is MainScreen));
+            Game.Do("seconds 2");
+            service = (PlayFabService)ServiceManager.Instance.MainService;
+            Assert.False(service.Active, "a failed login keeps the stored account for the next start");
+            Assert.Equal(username, LocalStore.Username);
+            Assert.DoesNotContain(Game.Log, l => l.Contains("ea=register"));
         }
     }
 }

@@ -246,6 +246,10 @@ namespace Crossing.Tests
             EffectsFactory.Explosion(walker.transform.position, 3f, 1000f, 0f);
             Assert.True(walker.Dead);
             Assert.False(Named<Pedestrian>("Jogger").Dead, "out of the blast");
+
+            Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<DialogEffect>().Length == 0, 600));
+            EffectInterface.Instance.ChatDialog(PlayerCar.Instance.transform, "Again!", Color.white);
+            Assert.Equal(1f, Object.FindObjectOfType<DialogEffect>().GetComponentInChildren<CanvasRenderer>().GetColor().a);
         }
 
         [Fact]
@@ -301,6 +305,11 @@ namespace Crossing.Tests
             Game.Do("seconds 9.5");
             Assert.True(wreck);
             Assert.True(Game.RunUntil(() => !wreck, 120), "the wreck is cleaned up 10 s after it was last in front");
+
+            float damage = PlayerCar.Instance.Damage;
+            new GameObject("Bumper", typeof(BoxCollider)).transform.SetParent(PlayerCar.Instance.transform, false);
+            EffectsFactory.Explosion(PlayerCar.Instance.transform.position - Vector3.right * 2f, 4f, 0f, 10f);
+            Assert.Equal(damage + 5f, PlayerCar.Instance.Damage, 3);
         }
     }
 }

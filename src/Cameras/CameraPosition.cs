@@ -213,7 +213,7 @@ namespace Crossing.Cameras
 				{
 					// Pulls the camera to 1 unit short of the hit distance from the focus, so it
 					// stays in front of the obstacle.
-					desiredPosition = lastFocusPosition + (DesiredPosition - lastTargetPosition).normalized * (hit.distance - 1.0f);
+					desiredPosition = lastFocusPosition + (DesiredPosition - lastFocusPosition).normalized * (hit.distance - 1.0f);
 				}
 
 				// The look point leads the focus along its velocity, capped at

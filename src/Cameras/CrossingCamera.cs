@@ -211,7 +211,7 @@ namespace Crossing.Cameras
 			if (history.Count > 0)
 			{
 				var position = history[history.Count - 1];
-				history.Remove(position);
+				history.RemoveAt(history.Count - 1);
 				ChangePosition(position, false);
 			}
 		}

@@ -70,6 +70,8 @@ namespace Crossing.Effects
 			time = 0.0f;
 			text.color = StartingTextColor;
 			image.color = color;
+			// The last fade left the reused renderer transparent.
+			canvasRenderer.SetColor(Color.white);
 
 			// A duration of zero or less falls back to Duration.
 			var d = duration;
@@ -114,6 +116,8 @@ namespace Crossing.Effects
 			time = 0.0f;
 			text.color = StartingTextColor;
 			image.color = color;
+			// The last fade left the reused renderer transparent.
+			canvasRenderer.SetColor(Color.white);
 
 			var d = duration;
 			if (d <= 0.0f)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Crossing.Levels;
 using Crossing.Levels.Pedestrians;
 using Crossing.Levels.Traffic;
@@ -125,9 +126,10 @@ namespace Crossing.Effects
 
         public static GameObject Explosion(Vector3 position, float radius, float force, float damage, LayerMask layers)
         {
-            // A single object with several colliders in range is processed once per collider, so
-            // it can take damage and force more than once.
+            // Each car and body is damaged and pushed once, however many of its colliders are in
+            // range.
             var colliders = Physics.OverlapSphere(position, radius, layers);
+            var hit = new HashSet<Component>();
             foreach (var collider in colliders)
             {
                 var effectForce = force;
@@ -141,7 +143,7 @@ namespace Crossing.Effects
                 }
 
                 var car = collider.GetComponentInParent<Car>();
-                if (car)
+                if (car && hit.Add(car))
                 {
                     var distance = Vector3.Distance(car.transform.position, position);
 
@@ -154,7 +156,7 @@ namespace Crossing.Effects
                 }
 
                 var body = collider.GetComponentInParent<Rigidbody>();
-                if (body)
+                if (body && hit.Add(body))
                 {
                     // The 2 is the upwards modifier passed to AddExplosionForce.
                     body.AddExplosionForce(effectForce, position, radius, 2);

@@ -63,16 +63,15 @@ namespace Crossing.Effects
         {
             time += Time.deltaTime;
 
-            // Distance and direction are taken from TargetPosition before it is refreshed below,
-            // so visibility uses the previous frame's position.
-            var direction = TargetPosition - CrossingCamera.Instance.transform.position;
-            var distance = direction.magnitude;
-            direction.Normalize();
-
             if (TargetTransform)
             {
                 TargetPosition = TargetTransform.position + targetPositionOffset;
             }
+
+            // Distance and direction are taken from this frame's TargetPosition.
+            var direction = TargetPosition - CrossingCamera.Instance.transform.position;
+            var distance = direction.magnitude;
+            direction.Normalize();
 
             Vector2? screenPosition = EffectInterface.Instance.WorldToInterfacePosition(TargetPosition);
             if (screenPosition.HasValue)

@@ -40,6 +40,8 @@ namespace Crossing.Effects
             desiredPosition = rectTransform.localPosition;
             text.text = line;            
             text.color = StartingTextColor;
+            // The last fade left the reused renderer transparent.
+            canvasRenderer.SetColor(Color.white);
 
             var properties = new GoTweenConfig();
             // The tween targets the starting colour with zero alpha, so only the transparency

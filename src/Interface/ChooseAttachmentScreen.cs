@@ -112,9 +112,9 @@ namespace Crossing.Interface
 							this.buyButtonImage.color = BuyingButtonSetup.Color;
 						}
 
-						// Buy, Play and Back stay disabled until the data refresh below calls
-						// SetScreenState again, so the player cannot leave or repeat the purchase
-						// mid-transaction.
+						// Buy, Play and Back stay disabled until the purchase and the data refresh
+						// below have ended and SetScreenState runs again, so the player cannot leave
+						// or repeat the purchase mid-transaction.
 						if (BuyButton != null) { BuyButton.interactable = false; }
 						if (PlayButton != null) { PlayButton.interactable = false; }
 						if (BackButton != null) { BackButton.interactable = false; }
@@ -125,7 +125,11 @@ namespace Crossing.Interface
 								if (ServiceManager.Instance.DataService != null)
 								{
 									ServiceManager.Instance.DataService.RefreshData()
-										.Then(() => { this.SetScreenState(currentAttachment); });
+										.Finally(() => { this.SetScreenState(currentAttachment); });
+								}
+								else
+								{
+									this.SetScreenState(currentAttachment);
 								}
 							});
 					}
@@ -234,7 +238,7 @@ namespace Crossing.Interface
 			// discarded hats keeps moving with each change.
 			foreach (var a in attachmentHistory)
 			{
-				if (a != previousAttachment)
+				if (a != previousAttachment && a.Rigidbody)
 				{
 					a.Rigidbody.AddExplosionForce(10f, attachmentMenuCar.transform.position, 5f, 1f, ForceMode.Impulse);
 				}

@@ -119,15 +119,17 @@ namespace Crossing.Interface
 							BackButton.interactable = false;
 						}
 
-						// The screen state is only rebuilt after the data refresh resolves; if
-						// DataService is null the buttons stay locked in the buying state.
+						// The screen state is rebuilt once the data refresh has ended, whether it
+						// succeeded or not, or at once when there is no DataService.
 						ServiceManager.Instance.StoreService.PurchaseItem (currentMenuCar.StoreItem).Finally (() => {
 							// might fail, always refresh store data
 							if (ServiceManager.Instance.DataService != null) {
-								ServiceManager.Instance.DataService.RefreshData ().Then (
+								ServiceManager.Instance.DataService.RefreshData ().Finally (
 									() => {
 										SetScreenState ();
 									});
+							} else {
+								SetScreenState ();
 							}
 						});
 					}

@@ -147,12 +147,8 @@ namespace Crossing.Interface
 
 		private void OnUp (BaseEventData data)
 		{
-			// If the button becomes non-interactable while held, the flag is not cleared and stays
-			// true.
-			if (!Button.interactable) {
-				return;
-			}
-
+			// A release always clears the flag, even if the button became non-interactable while
+			// held.
 			if (Control == ControlType.Gas) {
 				Gas = false;
 			}

@@ -210,8 +210,6 @@ namespace Crossing.Interface
             ControlButton.Reset();
 			Fade.Instance.FadeIn();
 
-			// The OnChaosAdd listener added here is not removed in StateExit, unlike the other
-			// three.
 			LevelScore.Instance.OnScoreAdd.AddListener(OnScoreAdd, true);
             LevelScore.Instance.OnTempScoreAdd.AddListener(OnTempScoreAdd, true);
             LevelScore.Instance.OnCoinAdd.AddListener(OnCoinAdd, true);
@@ -395,11 +393,11 @@ namespace Crossing.Interface
             if (PlayerCar.Instance && PlayerCar.Instance.Attachments.Count > 0 && PlayerCar.Instance.Attachments.ContainsKey(AttachmentSlot.Hat))
             {
                 Attachment attachment = PlayerCar.Instance.Attachments[AttachmentSlot.Hat];
-                if (attachment.Ability)
+                if (attachment.Ability && attachment.Ability.Cooldown > 0f)
                 {
                     // The fill is the fraction of the cooldown that remains according to Timer.
                     // For example, with Cooldown 10 and Timer 4 the fill is 0.6. A hat ability
-                    // with Cooldown 0 would divide by zero here, so the panel above skips those.
+                    // with Cooldown 0 keeps the fill at 1, as the panel above skips those.
                     desiredHatCooldown = (attachment.Ability.Cooldown - attachment.Ability.Timer) / attachment.Ability.Cooldown;
                 }
             }
@@ -485,6 +483,7 @@ namespace Crossing.Interface
 			LevelScore.Instance.OnScoreAdd.RemoveListener(OnScoreAdd);
             LevelScore.Instance.OnTempScoreAdd.RemoveListener(OnTempScoreAdd);
             LevelScore.Instance.OnCoinAdd.RemoveListener(OnCoinAdd);
+            LevelScore.Instance.OnChaosAdd.RemoveListener(OnChaosAdd);
 
             if (PoliceController.Instance)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Crossing.Services;
 using FullInspector;
 using cydarel.Interface;
@@ -192,13 +193,13 @@ namespace Crossing.Interface
             {
                 if (needsUpdate == null && ServiceManager.Instance.DataService != null)
                 {
-                    // Only three-part "major.minor.patch" strings are compared; any other shape
-                    // leaves needsUpdate null, so it is retried every frame and the update panel
-                    // stays hidden.
+                    // Only three-part "major.minor.patch" strings of whole numbers are compared;
+                    // any other shape leaves needsUpdate null, so it is retried every frame and the
+                    // update panel stays hidden.
                     var arrayVersion = Application.version.Split('.');
                     var arrayDataVersion = ServiceManager.Instance.DataService.CurrentVersion.Split('.');
 
-                    if (arrayVersion.Length == 3 && arrayDataVersion.Length == 3)
+                    if (arrayVersion.Length == 3 && arrayDataVersion.Length == 3 && arrayVersion.Concat(arrayDataVersion).All(part => int.TryParse(part, out _)))
                     {
                         var major = arrayVersion.Length > 0 ? int.Parse(arrayVersion[0]) : 0;
                         var minor = arrayVersion.Length > 1 ? int.Parse(arrayVersion[1]) : 0;

@@ -161,6 +161,16 @@ namespace Crossing.Services
 					defer.Resolve(r);
 				}).Fail((loginError) =>
 				{
+					// Only an account that the server does not have is replaced; any other failure
+					// keeps the stored credentials for the next login.
+					var requestError = loginError as PlayFabWrapper.PlayFabRequestException;
+					if (requestError == null || requestError.Error.Error != PlayFabErrorCode.AccountNotFound)
+					{
+						Active = false;
+						defer.Reject(loginError);
+						return;
+					}
+
 					string username = NameGenerator.Name();
 					string password = NameGenerator.Password();
 					PlayFabWrapper.RegisterPlayFabUser(username, password, username).Then((r) =>

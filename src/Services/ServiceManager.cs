@@ -107,13 +107,12 @@ namespace Crossing.Services
                 .Then(p =>
                 {
                     // Attachments priced at zero or less that are not yet owned are bought
-                    // automatically, so free items reach the inventory after the store has
-                    // refreshed.
-                    PartRepository.Instance.CarAttachments.FindAll(ca => ca.StoreItem != null && ca.StoreItem.VirtualCurrencyPrice <= 0 && 
+                    // automatically when there is a store service, so free items reach the
+                    // inventory after the store has refreshed.
+                    PartRepository.Instance.CarAttachments.FindAll(ca => StoreService != null && ca.StoreItem != null && ca.StoreItem.VirtualCurrencyPrice <= 0 && 
                         !LocalStore.Inventory.Contains(ca.StoreItemId)).ForEach(ca => 
                     {
                         UnityEngine.Debug.Log("Buy " + ca.StoreItemId);
-                        // StoreService is not checked for null here, unlike in the refresh step.
                         StoreService.PurchaseItem(ca.StoreItem);
                     });
                 });

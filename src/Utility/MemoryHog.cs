@@ -11,19 +11,18 @@ namespace Crossing.Utility
     {
         public int SizeInMb;
 
+        private List<object> allocations;
+
         void Awake()
         {
             // 1024 arrays of 1024 bytes each make one megabyte, so SizeInMb counts whole
             // megabytes.
             const int byteSize = 1024;
-            List<object> allocations = new List<object>();
+            allocations = new List<object>();
             for (int i = 0; i < SizeInMb * 1024; ++i)
             {
                 allocations.Add(new Byte[byteSize]);
             }
-            // The list is dropped right away, so the memory is held only until the garbage
-            // collector runs.
-            allocations = null;
         }
     }
 }

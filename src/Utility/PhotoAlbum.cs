@@ -30,6 +30,10 @@ namespace Crossing.Utility
         /// Several recorders let one save a clip while another keeps capturing.
         /// </summary>
         private SA.GIF.Recorder[] recorderPool;
+        /// <summary>
+        /// Numbers the saved clips, so two saves within one clock tick get different files.
+        /// </summary>
+        private int saves;
 
         protected override void Awake()
         {
@@ -112,11 +116,12 @@ namespace Crossing.Utility
                 return;
             }
 
-            // Takes the last idle recorder in the pool; if none is idle, nothing is recorded.
+            // Takes the last idle recorder in the pool, or one whose clip is already saved; if
+            // none is free, nothing is recorded.
             SA.GIF.Recorder availableRecorder = null;
             foreach (var recorder in recorderPool)
             {
-                if (recorder.State == SA.GIF.Recorder.RecorderState.Idle)
+                if (recorder.State == SA.GIF.Recorder.RecorderState.Idle || recorder.State == SA.GIF.Recorder.RecorderState.SavedRaw)
                 {
                     availableRecorder = recorder;
                 }
@@ -124,6 +129,10 @@ namespace Crossing.Utility
             if (availableRecorder == null)
             {
                 return;
+            }
+            if (availableRecorder.State == SA.GIF.Recorder.RecorderState.SavedRaw)
+            {
+                availableRecorder.FlushMemory();
             }
             availableRecorder.Record();
         }
@@ -147,9 +156,9 @@ namespace Crossing.Utility
             {
                 yield break;
             }
-            // Tick counts keep each file name distinct. The event gets its path before the delay,
-            // so it points at the file even though saving happens later.
-            string path = "gifs/" + DateTime.Now.Ticks;
+            // Tick counts and the save number keep each file name distinct. The event gets its
+            // path before the delay, so it points at the file even though saving happens later.
+            string path = "gifs/" + DateTime.Now.Ticks + "-" + ++saves;
             scoreEvent.RawAnimation = Application.persistentDataPath + "/" + path;
             // Real time is used so slow motion or pause does not lengthen the delay.
             yield return new WaitForSecondsRealtime(delay);
@@ -202,7 +211,7 @@ namespace Crossing.Utility
             yield return new WaitForSecondsRealtime(Mathf.Min(duration, MaxTime));
             recorder.Stop();
             
-            string path = "gifs/" + DateTime.Now.Ticks;
+            string path = "gifs/" + DateTime.Now.Ticks + "-" + ++saves;
             scoreEvent.RawAnimation = Application.persistentDataPath + "/" + path;
             recorder.SaveRaw(path);
         }

@@ -77,6 +77,8 @@ namespace Crossing.Utility
             screenshot.Apply();
             Debug.Log("Screenshot", this);
             RenderTexture.active = oldRenderTexture;
+            // Nothing keeps the screenshot, so its texture is released at once.
+            Destroy(screenshot);
 
             capturing = false;
         }

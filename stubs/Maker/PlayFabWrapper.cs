@@ -14,8 +14,11 @@ namespace cydarel
         /// <summary>The reason a wrapped call's promise is rejected with.</summary>
         public class PlayFabRequestException : Exception
         {
+            public readonly PlayFabError Error;
+
             public PlayFabRequestException(PlayFabError error) : base(error.GenerateErrorReport())
             {
+                Error = error;
             }
         }
 
