@@ -234,6 +234,16 @@ namespace Crossing.Tests
         }
 
         [Fact]
+        public void APlayerCarWithNoShowroomCarShowsNoneAndRaisesNothing()
+        {
+            Game.Start();
+            Crossing.Host.Scenes.PlayerCars[0].Name = "Prototype";
+            Assert.True(Game.RunUntil(() => GameMenu.Instance.CurrentScreen is MainScreen));
+            Assert.All(PlayerMenuSpawn.Instances, s => Assert.False(s.Car));
+            Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
         public void CarCostingMoreThanTheCoinsIsNotOfferedNorGranted()
         {
             Boot();

@@ -5,6 +5,7 @@ using Crossing.Effects;
 using Crossing.Interface;
 using Crossing.Interface.Navigation;
 using Crossing.Levels;
+using Crossing.Levels.Dialogs;
 using Crossing.Levels.Generators;
 using Crossing.Levels.Generators.Placeholders;
 using Crossing.Levels.Goals;
@@ -137,7 +138,13 @@ namespace Crossing.Tests
             {
                 case "passed module": DriveTo(130f); break;
                 case "timer": pizza.Timer = true; pizza.TimeLeft = 0.5f; Game.Do("seconds 1"); break;
-                case "wanted stars": pizza.MinWantedStars = 1; Game.Do("frames 2"); break;
+                case "wanted stars":
+                    pizza.MinWantedStars = 0;
+                    Game.Do("frames 2");
+                    Assert.Equal(0, fails);
+                    pizza.MinWantedStars = 1;
+                    Game.Do("frames 2");
+                    break;
                 case "fragile":
                     pizza.CurrentSpawnedSteps.ForEach(s => { s.Fragile = true; s.FragileHitLimit = 5f; });
                     car.AddDamage(5f);
@@ -250,6 +257,7 @@ namespace Crossing.Tests
                 Assert.Equal(1, module.Placeholders.Count(p => p.Enabled));
             }
             events.ChanceToSpawn = 0f;
+            events.Events = new[] { null, events.Events[0], events.Events[1] };
             module.OnSpawn.Invoke(module);
             Assert.DoesNotContain(module.Placeholders, p => p.Enabled);
         }
@@ -440,6 +448,10 @@ namespace Crossing.Tests
         public void PedestrianStepsCompleteByTheirRules()
         {
             PlayerCar car = Enter();
+            ((ParkGoalStep)Crossing.Host.Scenes.GoalPrefabs.First(s => s.Name == "Passenger")).DialogOnStartParking = new ScriptedDialog
+            {
+                Lines = { new ScriptedDialog.ScriptedDialogLine { Actor = "Passenger", Line = "Over here!", Duration = 1f, Delay = 5f } }
+            };
             Goal jobs = LevelGoals.Instance.Goals.First(g => g.Name == "Odd jobs");
             IntroGoalStep intro = NextStep<IntroGoalStep>(jobs);
             Place(car, intro.transform.position);
@@ -450,6 +462,12 @@ namespace Crossing.Tests
 
             PedestrianPickupGoalStep pickup = NextStep<PedestrianPickupGoalStep>(jobs);
             Pedestrian passenger = pickup.Payload.GetComponentInChildren<Pedestrian>();
+            Place(car, pickup.transform.position);
+            Game.Do("frames 5");
+            Assert.True(passenger.InScriptedDialog && PlayerPedestrian.Instance.InScriptedDialog);
+            Place(car, pickup.transform.position + Vector3.back * 20f);
+            Game.Do("frames 5");
+            Assert.False(passenger.InScriptedDialog || PlayerPedestrian.Instance.InScriptedDialog, "driving off stops the dialog");
             Place(car, pickup.transform.position);
             Game.Do("seconds 1.2");
             Assert.True(pickup.Completed);

@@ -314,6 +314,16 @@ namespace Crossing.Tests
             int player = road.SpawnedModules.FindIndex(m => m.Index == road.PlayerModuleIndex);
             Assert.All(road.SpawnedModules.Take(player - road.DespawnZonesBehind), m => Assert.All(m.GetComponentsInChildren<LevelZone>(), z => Assert.False(z.enabled)));
             Assert.All(road.SpawnedModules.Skip(player), m => Assert.All(m.GetComponentsInChildren<LevelZone>(), z => Assert.True(z.enabled)));
+
+            Game.Do("axis forward 0");
+            BoundsSpring spring = Car.gameObject.AddComponent<BoundsSpring>();
+            spring.SpringForce = 100f * Car.Rigidbody.mass;
+            spring.DamperForce = 20f * Car.Rigidbody.mass;
+            Car.Rigidbody.useGravity = false;
+            Car.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
+            Car.Rigidbody.velocity = Car.transform.forward * 25f;
+            Assert.True(Game.RunUntil(() => Car.GetComponent<SpringJoint>(), 600), "off the side");
+            Assert.True(Game.RunUntil(() => registry.InZone(LevelZone.ZoneType.Bounds) && !Car.GetComponent<SpringJoint>(), 300), "pulled back in and let go");
         }
 
         [Fact]

@@ -63,6 +63,10 @@ namespace Crossing.Tests
             Assert.InRange(bus.transform.position.x, 13.5f, 14.5f);
 
             Assert.True(van.transform.position.z > 62f && van.transform.position.x > -14f, "the van turned right and then left");
+            Named<TrafficWaypoint>("Turn Right").Angles[0].Angle = -180f;
+            Put(van, new Vector3(-20.5f, 0.05f, 63f), 180f);
+            Game.Do("seconds 3");
+            Assert.InRange(van.transform.position.x, -22.5f, -21.5f);
             Assert.Contains(Object.FindObjectsOfType<NormalCar>(), c => c.name == "Sedan");
             Assert.Contains(Object.FindObjectsOfType<RushCar>(), c => c.name == "Rush Car" && c.GasInput == 1f);
             Assert.InRange(TrafficController.Instance.SpawnCount, 2, TrafficController.Instance.SpawnLimit);
@@ -92,6 +96,19 @@ namespace Crossing.Tests
             Game.Log.Clear();
             Game.Do("seconds 10");
             Assert.InRange(Game.Log.Count(l => l == "Lane Spawner - spawned."), min, max);
+        }
+
+        [Fact]
+        public void TrafficSpawnerWaitsItsStartingDelayFromWhenTheLevelLoads()
+        {
+            Game.Start();
+            Assert.True(Game.RunUntil(() => GameMenu.Instance.CurrentScreen is MainScreen));
+            Game.Do("frames 60", "click PlayButton", "frames 60", "click PlayButton");
+            Assert.True(Game.RunUntil(() => Named<TrafficSpawner>("Lane Spawner")));
+            TrafficSpawner spawner = Named<TrafficSpawner>("Lane Spawner");
+            float loaded = Time.time;
+            Assert.True(Game.RunUntil(() => spawner.Spawns.Count > 0, 600));
+            Assert.True(Time.time - loaded > 3f, "the starting delay and the shortest interval");
         }
 
         [Fact]
@@ -257,6 +274,7 @@ namespace Crossing.Tests
         {
             City();
             SplineCar bus = Named<SplineCar>("Bus");
+            bus.SmokePrefabs = new GameObject[0];
             Put(PlayerCar.Instance, new Vector3(14f, 0.05f, 45f), 180f);
             Game.Do("axis forward 1");
             Assert.True(Game.RunUntil(() => bus.Damage > 0f, 300));

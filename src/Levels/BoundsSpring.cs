@@ -37,6 +37,10 @@ namespace Crossing.Levels
 			// Edge detection: only transitions between frames trigger enter or leave.
 			lastInBounds = inBounds;
 			inBounds = zones.InZone((LevelZone.ZoneType.Bounds));
+			if (inBounds)
+			{
+				lastInBoundsPosition = transform.position;
+			}
 
 			if (lastInBounds && (!inBounds))
 			{
@@ -61,8 +65,8 @@ namespace Crossing.Levels
 			if (!spring)
 			{
 				spring = gameObject.AddComponent<SpringJoint>();
-				// lastInBoundsPosition is never written here, so the anchor stays at its default
-				// of zero.
+				// Set by hand, or the joint would anchor where the object is now, out of bounds.
+				spring.autoConfigureConnectedAnchor = false;
 				spring.connectedAnchor = lastInBoundsPosition;
 				spring.spring = SpringForce;
 				spring.damper = DamperForce;

@@ -6,7 +6,10 @@ namespace Crossing.Levels
 	{
 		public LayerMask TriggerLayers;
 		public float Timescale;
-		public float? Duration;
+		/// <summary>
+		/// Seconds of slow motion; 0 keeps it until something else sets the time scale.
+		/// </summary>
+		public float Duration;
 
 		private void OnTriggerEnter(Collider collider)
 		{
@@ -14,7 +17,7 @@ namespace Crossing.Levels
 			if ((TriggerLayers.value & (1 << collider.gameObject.layer)) != 0)
 			{
 				// One-shot zone: destroyed after the first qualifying entry.
-				TimeManager.Instance.Set(Timescale, Duration);
+				TimeManager.Instance.Set(Timescale, Duration > 0f ? Duration : (float?)null);
 				Destroy(gameObject);
 			}
 		}

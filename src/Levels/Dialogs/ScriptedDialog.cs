@@ -59,13 +59,14 @@ namespace Crossing.Levels.Dialogs
 			}
 		}
 		/// <summary>
-		/// Stopping does not clear InScriptedDialog, so the pedestrians stay flagged.
+		/// Stopping clears InScriptedDialog, as the end of a non-looping dialog does.
 		/// </summary>
 		public void Stop()
 		{
 			if (speaking != null)
 			{
 				GlobalMonoBehaviour.Instance.StopCoroutine(speaking);
+				pedestrians.ForEach(p => p.InScriptedDialog = false);
 			}
 		}
 
@@ -106,7 +107,7 @@ namespace Crossing.Levels.Dialogs
 					}
 					else
 					{
-						// The flags are cleared only when a non-looping dialog ends; a looping one
+						// The flags are cleared when a non-looping dialog ends; a looping one
 						// keeps them until it is stopped.
 						pedestrians.ForEach(p => p.InScriptedDialog = false);
 						break;

@@ -30,8 +30,7 @@ namespace Crossing.Levels.Goals
         [Header("Conditions")]
         public int MinWantedStars;
         /// <summary>
-        /// Stars are counted as the index of the last active star, so no active star gives -1 and
-        /// MinWantedStars 0 then fails.
+        /// Stars are counted up to the last active star, so no active star gives 0.
         /// </summary>
         public int MaxWantedStars;
         
@@ -90,7 +89,7 @@ namespace Crossing.Levels.Goals
                 // nothing spawned costs nothing.
                 if (CurrentSpawnedSteps.Exists(gs => gs && !gs.Completed && !gs.Failed))
                 {
-                    int wantedStars = PoliceController.Instance.WantedStars.FindLastIndex(s => s.Active);
+                    int wantedStars = PoliceController.Instance.WantedStars.FindLastIndex(s => s.Active) + 1;
                     if (wantedStars < MinWantedStars || wantedStars > MaxWantedStars)
                     {
                         Fail("wanted stars requirements");

@@ -120,7 +120,7 @@ namespace Crossing.Levels.Goals
 					module.OnDespawn.AddListener(OnModuleDespawn);
 				}
 			}
-			else
+			else if (Payload)
 			{
 				Payload.transform.SetParent(transform.parent, true);
 				Payload.name = Name + " (Payload)";

@@ -34,6 +34,7 @@ namespace Crossing.Levels.Props
 			// spawns again.
 			foreach(var eventToDisable in this.Events) 
 			{
+				if (!eventToDisable) continue;
 				var placeholdersOfEvent = module.Placeholders.FindAll(p => p.Parent == eventToDisable.transform);
 				foreach(var placeholder in placeholdersOfEvent) 
 				{

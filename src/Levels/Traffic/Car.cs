@@ -639,10 +639,13 @@ namespace Crossing.Levels.Traffic
 
             GameObject smoke = EffectsFactory.SpawnRandom(SmokePrefabs, transform.position, lookUp, -1f);
             // Smoke follows the wreck when there is one, because this object is destroyed below.
-            smoke.transform.parent = transform;
-            if (DestroyedPrefab)
+            if (smoke)
             {
-                smoke.transform.parent = destroyedInstance.transform;
+                smoke.transform.parent = transform;
+                if (DestroyedPrefab)
+                {
+                    smoke.transform.parent = destroyedInstance.transform;
+                }
             }
 
             if (spawnedDamagePrefab)

@@ -29,9 +29,11 @@ namespace Crossing.Levels.Traffic {
             List<PlayerMenuCar> playerCars = new List<PlayerMenuCar>(FindObjectsOfType<PlayerMenuCar>());
             // Copies made by spawns are skipped so the search finds the scene's source cars.
             playerCars.RemoveAll(mc => mc.Copy);
-            // Match is by display name; with no match a null car reaches the spawn sequence.
+            // Match is by display name; with no match no car is shown.
             PlayerMenuCar playerCar = playerCars.Find(mc => mc.Name == LevelConfigurator.Instance.PlayerCar.Name);
-            StartCoroutine(SpawnCarSequence(playerCar));
+            if (playerCar) {
+                StartCoroutine(SpawnCarSequence(playerCar));
+            }
         }
 
         private void OnDestroy() {

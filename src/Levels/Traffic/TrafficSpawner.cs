@@ -53,9 +53,9 @@ namespace Crossing.Levels.Traffic
         private void Awake()
         {
             zones = GetComponent<LevelZoneRegisty>();
-            // Time.time is measured from the start of play, so the first spawn waits the starting
-            // delay plus one random interval.
-            nextSpawnTime = StartingSpawnDelay + UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
+            // Time.time is measured from the start of play, not of the level, so the first spawn
+            // waits the starting delay plus one random interval from now.
+            nextSpawnTime = Time.time + StartingSpawnDelay + UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
         }
 
         protected virtual void Start()

@@ -77,10 +77,14 @@ namespace Crossing.Levels.Traffic
                 var targetPosition = (transform.position - lastWaypoint.transform.position).normalized;
                 var targetAngle = Mathf.Atan2(targetPosition.x, targetPosition.z) * Mathf.Rad2Deg;
                 var targetAngleDifference = targetAngle - lastAngle;
-                // Only the lower bound is wrapped, so values above 180 are left as they are.
+                // Wrapped into -180..180, so its sign tells the side of the lane the car is on.
                 while (targetAngleDifference < -180)
                 {
                     targetAngleDifference += 360;
+                }
+                while (targetAngleDifference > 180)
+                {
+                    targetAngleDifference -= 360;
                 }
                 // Offset is maxSteer - maxSteer*e^(-d/4), with d the squared distance to the lane:
                 // 0 on the lane and approaching maxSteer far from it. E.g. maxSteer 30 and d 4
