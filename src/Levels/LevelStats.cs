@@ -142,7 +142,8 @@ namespace Crossing.Levels
 		{
 			// Saves again before the level's stats go away.
 			LocalStore.Save();
-			LevelParent.Instance.OnLoadLevel.RemoveListener(OnLevelLoad);
+			if(LevelParent.Instance)
+				LevelParent.Instance.OnLoadLevel.RemoveListener(OnLevelLoad);
 			Instance = null;
 		}
 

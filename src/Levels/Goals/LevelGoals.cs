@@ -61,9 +61,10 @@ namespace Crossing.Levels.Goals
 
 		void OnModuleSpawn(InfiniteLevelModule module)
 		{
-			// Shuffles so no goal always gets first pick of a new module. The comparer is
-			// inconsistent and only gives a rough shuffle.
-			Goals.Sort((a, b) => Random.value > 0.5 ? -1 : 1);
+			// Shuffles so no goal always gets first pick of a new module. The ids mixed with one
+			// random number per spawn keep the comparer consistent and give a rough shuffle.
+			int mix = Random.Range(0, int.MaxValue);
+			Goals.Sort((a, b) => (a.GetInstanceID() ^ mix).CompareTo(b.GetInstanceID() ^ mix));
 			Goals.ForEach(g =>
 			{
 				g.OnModuleSpawn(module);

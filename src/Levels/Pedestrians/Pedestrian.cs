@@ -203,7 +203,7 @@ namespace Crossing.Levels.Pedestrians
                 // pedestrians sharing a controller are out of step.
                 var state = animator.GetCurrentAnimatorStateInfo(0);
                 
-                animator.Play(state.fullPathHash, 0, UnityEngine.Random.Range(0f, state.length));
+                animator.Play(state.fullPathHash, 0, UnityEngine.Random.Range(0f, 1f));
             }
         }
 

@@ -51,12 +51,11 @@ namespace Crossing.Levels.Setup
 				PlayerCar = PartRepository.Instance.PlayerCars[0];
 			}
 
-			if (DefaultHatPrefab)
+			if (DefaultHatPrefab && !Attachments.ContainsKey(AttachmentSlot.Hat))
 			{
 				// The repository's attachment with the same store ID is stored, not the prefab
 				// itself; it is null when no match exists.
 				var instance = PartRepository.Instance.CarAttachments.Find(a => a.StoreItemId == DefaultHatPrefab.StoreItemId);
-				// Dictionary.Add throws if a Hat entry is already present when Start runs.
 				Attachments.Add(AttachmentSlot.Hat, instance);
 			}
 		}

@@ -305,7 +305,7 @@ namespace Crossing.Levels.Traffic
                 othermass = Mathf.Clamp(othermass, 0f, 0.5f * Rigidbody.mass);
                 float damageMass = othermass / Rigidbody.mass;
 
-                Vector3 damageCenter = CarController ? CarController.COM.position : transform.position;
+                Vector3 damageCenter = CarController && CarController.COM ? CarController.COM.position : transform.position;
 
                 Vector3 damageChord = contact.point - damageCenter;
                 // Only the part of the impact velocity along the line from the centre to the

@@ -46,7 +46,9 @@ namespace Crossing.Levels.Traffic
                 foreach (var col in cols)
                 {
                     var targetCar = col.GetComponentInParent<Car>();
-                    if (!targetCar || targetCar.Exploded || targetCar.Exploding)
+                    // Cars inside the minimum range are skipped too, as LateUpdate would drop them.
+                    if (!targetCar || targetCar.Exploded || targetCar.Exploding ||
+                        (Turret.position - targetCar.CarController.COM.position).sqrMagnitude < TargetMinRange * TargetMinRange)
                     {
                         continue;
                     }
