@@ -405,9 +405,9 @@ namespace Crossing.Levels.Pedestrians
                     // per second.
                     if(Mathf.Abs(delta) > MaxLookAtAngle)
                     {
-                        var newAngle = Mathf.MoveTowardsAngle(this.transform.eulerAngles.y, angleToPlayer, MaxTurnSpeed * Time.deltaTime) - transform.eulerAngles.y;
+                        var turnAngle = Mathf.MoveTowardsAngle(this.transform.eulerAngles.y, angleToPlayer, MaxTurnSpeed * Time.deltaTime) - transform.eulerAngles.y;
 
-                        this.transform.Rotate(Vector3.up, newAngle);
+                        this.transform.Rotate(Vector3.up, turnAngle);
                     }
                 }
 

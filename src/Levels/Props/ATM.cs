@@ -26,7 +26,7 @@ namespace Crossing.Levels.Props
 			var car = collision.gameObject.GetComponentInParent<PlayerCar>();
 			// Coins pay on every unbroken hit by the player; props without a ScoreEventActor pay
 			// nothing.
-			if (!car || !this.scoreEvent || this.scoreEvent.Broken) return;
+			if (!car || !this.scoreActor || this.scoreActor.Broken) return;
 
 			LevelScore.Instance.AddCoin(this.Coins);
 			EffectsFactory.SpawnPickupCoin(this.transform.TransformPoint(this.CoinOffset), new Quaternion());

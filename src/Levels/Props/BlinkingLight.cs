@@ -30,8 +30,8 @@ namespace Crossing.Levels.Props
 			if (this.material) 
 			{
 				// Example: Interval 1 gives a 2 s cycle, clear at 0–1 s, coloured at 1–2 s.
-				var third = Time.timeSinceLevelLoad % (Interval*2);
-				this.material.color = third < Interval ? Color.clear : this.Color;
+				var cycleTime = Time.timeSinceLevelLoad % (Interval*2);
+				this.material.color = cycleTime < Interval ? Color.clear : this.Color;
 			}
 		}
 	}

@@ -41,12 +41,12 @@ namespace Crossing.Levels.Props
 		private float startTime;
 
 		private bool disappeared;
-		protected ScoreEventActor scoreEvent;
+		protected ScoreEventActor scoreActor;
 
 		protected virtual void Awake()
 		{
 			this.audio = this.GetComponentInChildren<AudioSource>();
-			this.scoreEvent = this.GetComponentInChildren<ScoreEventActor>();
+			this.scoreActor = this.GetComponentInChildren<ScoreEventActor>();
 			this.startTime = Time.time;
 		}
 
@@ -106,9 +106,9 @@ namespace Crossing.Levels.Props
 				LevelStats.Instance.AddPropsBroken(this);
 			}
 
-			if (this.scoreEvent) 
+			if (this.scoreActor) 
 			{
-				this.scoreEvent.Break();
+				this.scoreActor.Break();
 			}
 		}
 
