@@ -783,16 +783,16 @@ namespace Crossing.Levels.Pedestrians
 
             // This is a layer-mask membership test. Hit effects are throttled to one every 0.5 s
             // per pedestrian.
-            if((int)EffectLayers == ((int)EffectLayers | (1 << collision.gameObject.layer)) && Time.time - this.lastHitTime > 0.5f)
+            if(EffectLayers == (EffectLayers | (1 << collision.gameObject.layer)) && Time.time - this.lastHitTime > 0.5f)
             {
                 this.lastHitTime = Time.time;
                 EffectsFactory.SpawnHit(p, r);
 
                 // spawn blood effect
-                var blood = EffectsFactory.Blood(p, r);
+                EffectsFactory.Blood(p, r);
             }
 
-            if((int)KillLayers == ((int)KillLayers | (1 << collision.gameObject.layer)))
+            if(KillLayers == (KillLayers | (1 << collision.gameObject.layer)))
             {
                 if(ScoreActor)
                 {
@@ -806,7 +806,7 @@ namespace Crossing.Levels.Pedestrians
         public void OnTriggerEnter(Collider collider)
         {
             // Touching a kill-layer trigger only makes the ragdoll physical; it does not call Die.
-            if((int)KillLayers == ((int)KillLayers | (1 << collider.gameObject.layer)))
+            if(KillLayers == (KillLayers | (1 << collider.gameObject.layer)))
             {
                 foreach (Rigidbody rigidbody in Rigidbodies)
                 {
