@@ -42,17 +42,17 @@ namespace Crossing.Interface
                 children[i] = scrollRect.content.GetChild(i) as RectTransform;
                 // Each item gets its own Canvas so its sorting can be overridden, plus a
                 // GraphicRaycaster so it keeps receiving clicks.
-                var canvas = children[i].GetComponent<Canvas>();
-                if (!canvas)
+                var childCanvas = children[i].GetComponent<Canvas>();
+                if (!childCanvas)
                 {
-                    canvas = children[i].gameObject.AddComponent<Canvas>();
+                    childCanvas = children[i].gameObject.AddComponent<Canvas>();
                 }
                 var raycaster = children[i].GetComponent<GraphicRaycaster>();
                 if (!raycaster)
                 {
                     raycaster = children[i].gameObject.AddComponent<GraphicRaycaster>();
                 }
-                childCanvases[i] = canvas;
+                childCanvases[i] = childCanvas;
             }
         }
 

@@ -34,10 +34,10 @@ namespace Crossing.Interface
 					// Metadata is attached before stopping so the recording carries the level and
 					// score.
 					if (Everyplay.IsRecording ()) {
-						Dictionary<string, object> myReadOnlyInfo = new Dictionary<string,object> ();
-						myReadOnlyInfo.Add ("level", LevelParent.Instance.LoadedLevel.Info.Instance.LevelName);
-						myReadOnlyInfo.Add ("score", LevelScore.Instance.Score);
-						Everyplay.SetMetadata (myReadOnlyInfo);
+						Dictionary<string, object> metadata = new Dictionary<string,object> ();
+						metadata.Add ("level", LevelParent.Instance.LoadedLevel.Info.Instance.LevelName);
+						metadata.Add ("score", LevelScore.Instance.Score);
+						Everyplay.SetMetadata (metadata);
 						
 						Everyplay.StopRecording ();
 					}

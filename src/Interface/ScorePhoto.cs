@@ -164,22 +164,22 @@ namespace Crossing.Interface
                 {
                     // RGB24 at width by height, so each raw file must hold exactly width*height*3
                     // bytes for LoadRawTextureData.
-                    Texture2D temp = new Texture2D(this.width, this.height, TextureFormat.RGB24, false);
+                    Texture2D texture = new Texture2D(this.width, this.height, TextureFormat.RGB24, false);
                     // Hidden and not saved with the scene; these textures are destroyed by hand in
                     // OnDestroy.
-                    temp.hideFlags = HideFlags.HideAndDontSave;
-                    temp.wrapMode = TextureWrapMode.Clamp;
-                    temp.filterMode = FilterMode.Bilinear;
-                    temp.anisoLevel = 0;
+                    texture.hideFlags = HideFlags.HideAndDontSave;
+                    texture.wrapMode = TextureWrapMode.Clamp;
+                    texture.filterMode = FilterMode.Bilinear;
+                    texture.anisoLevel = 0;
                     byte[] rawData = File.ReadAllBytes(files[i]);
-                    temp.LoadRawTextureData(rawData);
-                    temp.Apply();
+                    texture.LoadRawTextureData(rawData);
+                    texture.Apply();
 
-                    textures.Add(temp);
+                    textures.Add(texture);
 
-                    Sprite tempSprite = Sprite.Create(temp, new Rect(0, 0, (float) this.width, (float) this.height), Vector2.one * 0.5f);
+                    Sprite sprite = Sprite.Create(texture, new Rect(0, 0, (float) this.width, (float) this.height), Vector2.one * 0.5f);
 
-                    sprites.Add(tempSprite);
+                    sprites.Add(sprite);
 
                     // One frame loaded per rendered frame to spread disk reads and uploads.
                     yield return new WaitForEndOfFrame();

@@ -227,8 +227,8 @@ namespace Crossing.Interface
 			// With one photo or none there is nothing to rotate.
 			if (PhotoParent.childCount > 1)
 			{
-				Transform firstChild = PhotoParent.GetChild(PhotoParent.childCount - 1);
-				firstChild.SetAsFirstSibling();
+				Transform lastChild = PhotoParent.GetChild(PhotoParent.childCount - 1);
+				lastChild.SetAsFirstSibling();
 			}
 		}
 		/// <summary>

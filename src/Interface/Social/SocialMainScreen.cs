@@ -47,16 +47,16 @@ namespace Crossing.Interface.Social
 			IStoreService store = ServiceManager.Instance.StoreService;
 			if (Currency && store != null)
 			{
-				int amation = store.GetCurrency();
+				int amount = store.GetCurrency();
 
 				// Zero or negative balances show the configured default text instead of a number.
-				if (amation <= 0)
+				if (amount <= 0)
 				{
 					Currency.text = DefaultCurrencyText;
 				}
 				else
 				{
-					Currency.text = amation.ToString();
+					Currency.text = amount.ToString();
 				}
 			}
 		}
