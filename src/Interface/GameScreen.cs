@@ -249,7 +249,7 @@ namespace Crossing.Interface
             HatParent.gameObject.SetActive(false);
 
             // A negative sleep timeout keeps the device screen awake during a run.
-            Screen.sleepTimeout = -1;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
 
         public override void StateUpdate()
@@ -514,7 +514,7 @@ namespace Crossing.Interface
 
             if (ControlsMenu)
             {
-                MenuScreen screen = ControlsMenu.ChangeScreen(Settings.Values.InputType.ToString(), true);
+                ControlsMenu.ChangeScreen(Settings.Values.InputType.ToString(), true);
             }
         }
 

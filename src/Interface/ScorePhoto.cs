@@ -131,7 +131,7 @@ namespace Crossing.Interface
                 if (photoImageFitter)
                 {
                     // Example: 320 by 180 gives an aspect of about 1.78.
-                    photoImageFitter.aspectRatio = (float) width / (float) height;
+                    photoImageFitter.aspectRatio = (float) width / height;
                 }
 
                 List<string> files = new List<string>(Directory.GetFiles(scoreEvent.RawAnimation, "*.raw"));
@@ -177,7 +177,7 @@ namespace Crossing.Interface
 
                     textures.Add(texture);
 
-                    Sprite sprite = Sprite.Create(texture, new Rect(0, 0, (float) this.width, (float) this.height), Vector2.one * 0.5f);
+                    Sprite sprite = Sprite.Create(texture, new Rect(0, 0, this.width, this.height), Vector2.one * 0.5f);
 
                     sprites.Add(sprite);
 
