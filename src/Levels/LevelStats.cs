@@ -61,8 +61,8 @@ namespace Crossing.Levels
 			CollectablesFound = LocalStore.GetLevel<List<string>>("collectables", null);
 			if(CollectablesFound == null)
 				CollectablesFound = new List<string>();
-			foreach(string get in CollectablesFound)
-				Debug.Log(get);
+			foreach(string collectable in CollectablesFound)
+				Debug.Log(collectable);
 		}
 
 		public void AddPedestrianKilled(Pedestrian pedestrian)

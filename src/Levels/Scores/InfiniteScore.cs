@@ -19,10 +19,10 @@ namespace Crossing.Levels.Scores
 				return;
 			}
 
-			LevelGoals.Instance.OnGoalStepComplete.AddListener(OnGoalComplete, true);
+			LevelGoals.Instance.OnGoalStepComplete.AddListener(OnGoalStepComplete, true);
 		}
 
-		private void OnGoalComplete(GoalStep goal)
+		private void OnGoalStepComplete(GoalStep step)
 		{
 			LevelSpecificScore.Instance.Add(1);
 		}
@@ -31,7 +31,7 @@ namespace Crossing.Levels.Scores
 		{
 			if (LevelGoals.Instance)
 			{
-				LevelGoals.Instance.OnGoalStepComplete.RemoveListener(OnGoalComplete);
+				LevelGoals.Instance.OnGoalStepComplete.RemoveListener(OnGoalStepComplete);
 			}
 		}
 	}
