@@ -51,7 +51,7 @@ namespace Crossing.Levels.Pools
             }
             else
             {
-                return (GameObject)Instantiate(modulePrefab.gameObject);
+                return Instantiate(modulePrefab.gameObject);
             }
         }
 
