@@ -42,24 +42,24 @@ namespace Crossing.Levels.Traffic.Controls
                 playerCar.CarController.reversing = brake && !gas;
             }
 
-            bool overallHanbrake = false;
+            bool overallHandbrake = false;
             // Pressing gas while reversing applies the handbrake to stop the backward roll.
             if (playerCar.CarController.reversing)
             {
                 if (gas)
                 {
-                    overallHanbrake = true;
+                    overallHandbrake = true;
                 }
             }
 
             playerCar.GasInput = Mathf.Lerp(playerCar.GasInput, !gas ? 0f : 1f, playerCar.GasInterpolation * Time.deltaTime);
             playerCar.BrakeInput = Mathf.Lerp(playerCar.BrakeInput, !brake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
-            playerCar.HandbrakeInput = Mathf.Lerp(playerCar.HandbrakeInput, !overallHanbrake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
+            playerCar.HandbrakeInput = Mathf.Lerp(playerCar.HandbrakeInput, !overallHandbrake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
 
-            float steer = 0.4f;
+            float fullLockTilt = 0.4f;
             // Full lock is reached at a tilt of 0.4; for example, an acceleration of 0.2 gives
             // half steering.
-            float gyroAccelerationX = Mathf.Clamp(Input.acceleration.x / steer, -1f, 1f);
+            float gyroAccelerationX = Mathf.Clamp(Input.acceleration.x / fullLockTilt, -1f, 1f);
 
             //HANDBRAKE
             if ((gyroAccelerationX > 0.1f || gyroAccelerationX < -0.1f) &&

@@ -32,32 +32,32 @@ namespace Crossing.Levels.Traffic.Controls
                 playerCar.CarController.reversing = brake && !gas;
             }
 
-            bool overallHanbrake = false;
+            bool overallHandbrake = false;
             if (playerCar.CarController.reversing)
             {
                 if (gas)
                 {
-                    overallHanbrake = true;
+                    overallHandbrake = true;
                 }
             }
 
             playerCar.GasInput = Mathf.Lerp(playerCar.GasInput, !gas ? 0f : 1f, playerCar.GasInterpolation * Time.deltaTime);
             playerCar.BrakeInput = Mathf.Lerp(playerCar.BrakeInput, !brake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
-            playerCar.HandbrakeInput = Mathf.Lerp(playerCar.HandbrakeInput, !overallHanbrake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
+            playerCar.HandbrakeInput = Mathf.Lerp(playerCar.HandbrakeInput, !overallHandbrake ? 0f : 1f, playerCar.BrakeInterpolation * Time.deltaTime);
 
-            float accelX = 0f;
+            float steering = 0f;
 
             if (InputWrapper.Instance.Left)
             {
-                accelX--;
+                steering--;
             }
             else if (InputWrapper.Instance.Right)
             {
-                accelX++;
+                steering++;
             }
 
             //HANDBRAKE
-            if ((accelX > 0.1f || accelX < -0.1f) &&
+            if ((steering > 0.1f || steering < -0.1f) &&
                 playerCar.CarController.speed > playerCar.HandbrakeSteeringSpeedLimit)
             {
                 handbrakeSteering += Time.deltaTime;
@@ -75,8 +75,8 @@ namespace Crossing.Levels.Traffic.Controls
                 handbrakeSteering -= playerCar.HandbrakeSteeringTimeLimit / 5f;
             }
 
-            accelX = Mathf.Clamp(accelX, -1f, 1f);
-            playerCar.SteeringInput = Mathf.Lerp(playerCar.SteeringInput, accelX, playerCar.SteeringInterpolation * Time.deltaTime);
+            steering = Mathf.Clamp(steering, -1f, 1f);
+            playerCar.SteeringInput = Mathf.Lerp(playerCar.SteeringInput, steering, playerCar.SteeringInterpolation * Time.deltaTime);
 
             // The reset key respawns the player car.
             if (InputWrapper.Instance.Reset)
