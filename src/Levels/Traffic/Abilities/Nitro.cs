@@ -25,9 +25,9 @@ namespace Crossing.Levels.Traffic.Abilities
 			if (EffectPrefab)
 			{
 				var position = transform.TransformPoint(EffectOffset);
-				var object3D = EffectsFactory.Spawn(EffectPrefab, position, transform.rotation, 5f);
+				var effect = EffectsFactory.Spawn(EffectPrefab, position, transform.rotation, 5f);
 				// Parented to the hat so the flame follows the car.
-				object3D.transform.SetParent(transform);
+				effect.transform.SetParent(transform);
 			}
 
 			Activated = true;

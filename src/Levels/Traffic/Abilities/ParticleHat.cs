@@ -33,12 +33,12 @@ namespace Crossing.Levels.Traffic.Abilities
             }
 
             var prefab = Prefabs[Random.Range(0, Prefabs.Length)];
-            var game = EffectsFactory.Spawn(prefab, Origin.position, Origin.rotation, DestroyTime);
+            var effect = EffectsFactory.Spawn(prefab, Origin.position, Origin.rotation, DestroyTime);
 
             // Parent it for effects that follow the car; leave it in place for ones left behind.
             if (ParentUnderOrigin)
             {
-                game.transform.SetParent(Origin);
+                effect.transform.SetParent(Origin);
             }
         }
     }

@@ -52,9 +52,9 @@ namespace Crossing.Levels.Traffic.Abilities
 
 			if (EffectPrefab)
 			{
-				var posRotation = transform.position + EffectOffset;
-				var game = EffectsFactory.Spawn(EffectPrefab, posRotation, Quaternion.LookRotation(transform.forward, Vector3.up), 5f);
-				game.transform.SetParent(transform, true);
+				var effectPosition = transform.position + EffectOffset;
+				var effect = EffectsFactory.Spawn(EffectPrefab, effectPosition, Quaternion.LookRotation(transform.forward, Vector3.up), 5f);
+				effect.transform.SetParent(transform, true);
 			}
 
 			if (Lines.Length > 0)
