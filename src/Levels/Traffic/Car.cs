@@ -590,10 +590,10 @@ namespace Crossing.Levels.Traffic
 
             OnBeginExploding.Invoke();
 
-            float rand = UnityEngine.Random.Range(MinSmokeDuration, MaxSmokeDuration);
+            float smokeDuration = UnityEngine.Random.Range(MinSmokeDuration, MaxSmokeDuration);
             // Fire burns for a random time between MinSmokeDuration and MaxSmokeDuration before
             // the blast.
-            yield return new WaitForSeconds(rand);
+            yield return new WaitForSeconds(smokeDuration);
 
             //if there's a prefab then it's destroyed, otherwise just smoke
             if (DestroyedPrefab)

@@ -319,13 +319,13 @@ namespace Crossing.Levels.Traffic {
             lastRespawnTime = Time.time;
 
             if (TrafficController.Instance) {
-                Vector3 left;
-                Vector3 p;
-                TrafficSpline spline = TrafficController.Instance.NearestSpline(transform.position, 30, out left, out p);
+                Vector3 splinePoint;
+                Vector3 splineDirection;
+                TrafficSpline spline = TrafficController.Instance.NearestSpline(transform.position, 30, out splinePoint, out splineDirection);
                 if (spline) {
                     // Drops the car 3 m above the nearest road within 30 units, keeping only its
                     // yaw so it lands upright.
-                    StartCoroutine(Teleport(left + Vector3.up * 3f, Quaternion.AngleAxis(transform.eulerAngles.y, Vector3.up)));
+                    StartCoroutine(Teleport(splinePoint + Vector3.up * 3f, Quaternion.AngleAxis(transform.eulerAngles.y, Vector3.up)));
                     return;
                 }
             }

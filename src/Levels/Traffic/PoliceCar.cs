@@ -77,11 +77,11 @@ namespace Crossing.Levels.Traffic
             Vector3 dirToPlayer = Vector3.zero;
             if (wantedStars >= MinStarsForPursuit && PlayerCar.Instance)
             {
-                Vector3 distToPlayer = PlayerCar.Instance.CarController.COM.position -
+                Vector3 toPlayer = PlayerCar.Instance.CarController.COM.position -
                                        CarController.COM.position;
-                float dist = distToPlayer.magnitude;
+                float dist = toPlayer.magnitude;
 
-                dirToPlayer = distToPlayer.normalized;
+                dirToPlayer = toPlayer.normalized;
                 if (dist < MaxPlayerVisionDistance)
                 {
                     Ray ray = new Ray(CarController.COM.position, dirToPlayer);

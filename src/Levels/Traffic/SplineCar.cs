@@ -87,12 +87,12 @@ namespace Crossing.Levels.Traffic
                         {
                             // Range -1 to Count-1. For example, with 2 connections there is a 1 in
                             // 3 chance (-1) to stay on the current spline.
-                            int dir2 = UnityEngine.Random.Range(-1, cp.ConnectedControlPoints.Count);
-                            if (dir2 < 0)
+                            int connectionIndex = UnityEngine.Random.Range(-1, cp.ConnectedControlPoints.Count);
+                            if (connectionIndex < 0)
                             {
                                 continue;
                             }
-                            CurvySplineSegment newCP = cp.ConnectedControlPoints[dir2];
+                            CurvySplineSegment newCP = cp.ConnectedControlPoints[connectionIndex];
                             Spline = newCP.Spline;
                             splineDistance = 0f;
                         }
@@ -135,10 +135,10 @@ namespace Crossing.Levels.Traffic
 
                     float dAngle = Mathf.DeltaAngle(currentAngle, splineAngle);
 
-                    float fdAngle180 = Mathf.DeltaAngle(currentAngle, splineAngle - 180f);
+                    float dAngleReverse = Mathf.DeltaAngle(currentAngle, splineAngle - 180f);
                     // With FollowReverseSpline the car can drive against the tangent when that
                     // direction is the smaller turn.
-                    float dAngleToUse = Mathf.Abs(dAngle) < Mathf.Abs(fdAngle180) || !FollowReverseSpline ? dAngle : fdAngle180;
+                    float dAngleToUse = Mathf.Abs(dAngle) < Mathf.Abs(dAngleReverse) || !FollowReverseSpline ? dAngle : dAngleReverse;
 
                     float steerAngleMax = CarController.steerAngle;
                     SteeringInput = Mathf.Clamp01(Mathf.Abs(dAngleToUse)/steerAngleMax)*-Mathf.Sign(dAngleToUse);
@@ -180,13 +180,13 @@ namespace Crossing.Levels.Traffic
             // The look distance grows with speed squared: with MaxBrakeTime 2, speed 10 and
             // maxspeed 20, the brake time is 1 and the distance is 10 plus ExtraVisionDistance.
             float dynamicBrakeTime = MaxBrakeTime*CarController.speed/CarController.maxspeed;
-            float vDist2 = CarController.speed*dynamicBrakeTime;
+            float brakeDistance = CarController.speed*dynamicBrakeTime;
 
             bool hit = false;
             for (int i = 0; i < visionRays.Length; i++)
             {
                 RaycastHit hitInfo;
-                if (Physics.Raycast(visionRays[i], out hitInfo, vDist2 + ExtraVisionDistance, VisionLayers))
+                if (Physics.Raycast(visionRays[i], out hitInfo, brakeDistance + ExtraVisionDistance, VisionLayers))
                 {
                     Car hitCar = hitInfo.collider.GetComponentInParent<Car>();
                     if (hitCar)

@@ -82,16 +82,16 @@ namespace Crossing.Levels.Traffic
                 lastCarDistance = Vector3.Distance(position, lastSpawnInstance.transform.position);
             }
 
-            bool spawnWithoutPlayer = true;
+            bool playerAllowsSpawn = true;
             // With no player and SpawnWhenNoPlayer set, spawning is allowed; otherwise a player
             // must exist and be farther than MinPlayerDistance.
             if (PlayerCar.Instance || !SpawnWhenNoPlayer)
             {
-                spawnWithoutPlayer = PlayerCar.Instance && (transform.position - PlayerCar.Instance.transform.position).sqrMagnitude > MinPlayerDistance * MinPlayerDistance;
+                playerAllowsSpawn = PlayerCar.Instance && (transform.position - PlayerCar.Instance.transform.position).sqrMagnitude > MinPlayerDistance * MinPlayerDistance;
             }
             
             // A missing controller or a limit of zero or less means no global cap.
-            bool spawnLimit = !TrafficController.Instance || TrafficController.Instance.SpawnLimit <= 0 || TrafficController.Instance.SpawnCount < TrafficController.Instance.SpawnLimit; 
+            bool belowSpawnLimit = !TrafficController.Instance || TrafficController.Instance.SpawnLimit <= 0 || TrafficController.Instance.SpawnCount < TrafficController.Instance.SpawnLimit; 
             bool inFront = zones && zones.InZone(LevelZone.ZoneType.Front); 
 
             // The 0.5 s warm-up gives zone registries a first update before the Front check is
@@ -100,9 +100,9 @@ namespace Crossing.Levels.Traffic
             {
                 if (!inFront || SpawnWhenInFront)
                 {
-                    if (spawnWithoutPlayer)
+                    if (playerAllowsSpawn)
                     {
-                        if (spawnLimit)
+                        if (belowSpawnLimit)
                         {
                             // The next time is set before the prefab check, so a null prefab or a
                             // missing Parent still uses up this interval.
@@ -147,13 +147,13 @@ namespace Crossing.Levels.Traffic
                 car.DefaultDesiredSpeed = DesiredSpeed;
             }
 
-            var playerCar = lastSpawnInstance.GetComponent<Car>();
+            var spawnedCar = lastSpawnInstance.GetComponent<Car>();
             // Every prefab must carry a Car with a Rigidbody; only the TrafficCar component is
             // optional.
-            var rigidbody = playerCar.GetComponent<Rigidbody>();
+            var rigidbody = spawnedCar.GetComponent<Rigidbody>();
             // Example: maxspeed 30 and ratios 0.5 to 0.8 give 15 to 24, which Min/MaxStartingSpeed
             // then clamp when they are positive.
-            var startingSpeed = playerCar.CarController.maxspeed * UnityEngine.Random.Range(StartingSpeedMinRatio, StartingSpeedMaxRatio);
+            var startingSpeed = spawnedCar.CarController.maxspeed * UnityEngine.Random.Range(StartingSpeedMinRatio, StartingSpeedMaxRatio);
             if (MinStartingSpeed > 0)
             {
                 startingSpeed = Mathf.Max(startingSpeed, MinStartingSpeed);

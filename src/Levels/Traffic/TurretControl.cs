@@ -84,8 +84,8 @@ namespace Crossing.Levels.Traffic
 
             if (Target)
             {
-                var side = (Turret.position - Target.CarController.COM.position).sqrMagnitude;
-                if (side > TargetMaxRange * TargetMaxRange || side < TargetMinRange * TargetMinRange ||
+                var targetDistanceSqr = (Turret.position - Target.CarController.COM.position).sqrMagnitude;
+                if (targetDistanceSqr > TargetMaxRange * TargetMaxRange || targetDistanceSqr < TargetMinRange * TargetMinRange ||
                     Target.Exploded || Target.Exploding || !targetMeshRenderer.isVisible)
                 {
                     hasTarget = false;
@@ -106,11 +106,11 @@ namespace Crossing.Levels.Traffic
                 {
                     // The target is taken into chassis space so the yaw and pitch are relative to
                     // the carrier car.
-                    var target = car.CarController.chassis.transform.InverseTransformPoint(Target.CarController.COM.position);
+                    var localTarget = car.CarController.chassis.transform.InverseTransformPoint(Target.CarController.COM.position);
 
-                    var localDirection = (target - Turret.localPosition).normalized;
+                    var localDirection = (localTarget - Turret.localPosition).normalized;
                     // Yaw uses the chassis origin, but pitch uses the direction from the turret.
-                    desiredTurretAngle = Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg;
+                    desiredTurretAngle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg;
                     desiredTurretAngle = Mathf.Clamp(desiredTurretAngle, -TurretLimit, TurretLimit);
                     desiredBarrelAngle = Mathf.Asin(localDirection.y) * Mathf.Rad2Deg;
                     // The lower limit is a positive magnitude, negated here.
