@@ -94,7 +94,7 @@ namespace Crossing.Levels.Traffic
                 }
             }
 
-            if (wantedStars >= MinStarsForPursuit && playerVisible != false && !Crashed)
+            if (wantedStars >= MinStarsForPursuit && playerVisible && !Crashed)
             {
                 //steer to player
                 float currentAngle =
@@ -133,7 +133,7 @@ namespace Crossing.Levels.Traffic
             base.OnCollisionEnter(collision);
 
             // True only if the hit object's layer bit is already in PlayerLayers.
-            if ((int)PlayerLayers == ((int)PlayerLayers | 1 << collision.gameObject.layer))
+            if (PlayerLayers == (PlayerLayers | 1 << collision.gameObject.layer))
             {
                 playerCrashCount++;
             }

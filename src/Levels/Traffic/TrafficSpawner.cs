@@ -78,8 +78,7 @@ namespace Crossing.Levels.Traffic
             var lastCarDistance = float.MaxValue;
             if (lastSpawnInstance)
             {
-                var position = transform.position;
-                lastCarDistance = Vector3.Distance(position, lastSpawnInstance.transform.position);
+                lastCarDistance = Vector3.Distance(transform.position, lastSpawnInstance.transform.position);
             }
 
             bool playerAllowsSpawn = true;
