@@ -134,7 +134,7 @@ namespace Crossing.Effects
         private GameObject SpawnScreen(GameObject prefab, Vector2 screenPosition, float destroyTime = 5)
         {
             // Spawn effect
-            var instance = (GameObject)Instantiate(prefab);
+            var instance = Instantiate(prefab);
             instance.gameObject.name = prefab.gameObject.name;
             var instanceRectTransform = instance.GetComponent<RectTransform>();
             instanceRectTransform.SetParent(rectTransform, false);

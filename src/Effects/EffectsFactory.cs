@@ -174,7 +174,7 @@ namespace Crossing.Effects
         /// </summary>
         public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation = new Quaternion(), float time = 5)
         {
-            var instance = (GameObject) Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            var instance = Instantiate(prefab, Vector3.zero, Quaternion.identity);
             instance.name = prefab.name;
             instance.transform.SetParent(Instance.transform, false);
             instance.transform.rotation = rotation;
@@ -208,7 +208,7 @@ namespace Crossing.Effects
             for (var i = 0; i < prefabs.Length; i++)
             {
                 var prefab = prefabs[i];
-                var instance = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                var instance = Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 instance.name = prefab.name;
                 instance.transform.SetParent(Instance.transform, false);
                 instance.transform.rotation = rotation;

@@ -52,42 +52,42 @@ namespace Crossing.Services
 		[ShowInInspector]
 		public string MessageOfTheDay
 		{
-			get { return titleData != null && titleData.ContainsKey("motd") ? (string)titleData["motd"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("motd") ? titleData["motd"] : string.Empty; }
 		}
 
 		[InspectorCategory("Debug")]
 		[ShowInInspector]
 		public string LinkButtonTitle
 		{
-			get { return titleData != null && titleData.ContainsKey("linkButtonTitle") ? (string)titleData["linkButtonTitle"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("linkButtonTitle") ? titleData["linkButtonTitle"] : string.Empty; }
 		}
 
 		[InspectorCategory("Debug")]
 		[ShowInInspector]
 		public string LinkButtonUrl
 		{
-			get { return titleData != null && titleData.ContainsKey("linkButtonUrl") ? (string)titleData["linkButtonUrl"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("linkButtonUrl") ? titleData["linkButtonUrl"] : string.Empty; }
 		}
 
 		[InspectorCategory("Debug")]
 		[ShowInInspector]
 		public string CurrentVersion
 		{
-			get { return titleData != null && titleData.ContainsKey("currentVersion") ? (string)titleData["currentVersion"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("currentVersion") ? titleData["currentVersion"] : string.Empty; }
 		}
 
 		[InspectorCategory("Debug")]
 		[ShowInInspector]
 		public string UpdateUrl
 		{
-			get { return titleData != null && titleData.ContainsKey("updateUrl") ? (string)titleData["updateUrl"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("updateUrl") ? titleData["updateUrl"] : string.Empty; }
 		}
 
 		[InspectorCategory("Debug")]
 		[ShowInInspector]
 		public string UpdateButtonTitle
 		{
-			get { return titleData != null && titleData.ContainsKey("updateButtonTitle") ? (string)titleData["updateButtonTitle"] : string.Empty; }
+			get { return titleData != null && titleData.ContainsKey("updateButtonTitle") ? titleData["updateButtonTitle"] : string.Empty; }
 		}
 
 		#endregion

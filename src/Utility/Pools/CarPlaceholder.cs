@@ -24,7 +24,7 @@ namespace Crossing.Utility.Pools
                 UnityEngine.Object.Destroy(gameObject);
                 return;
             }
-            Instance = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab.gameObject);
+            Instance = UnityEngine.Object.Instantiate(prefab.gameObject);
             Instance.name = prefab.name;
             Instance.transform.position = transform.position;
             Instance.transform.rotation = transform.rotation;

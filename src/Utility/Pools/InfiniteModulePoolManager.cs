@@ -64,7 +64,7 @@ namespace Crossing.Utility.Pools
             }
             else
             {
-                module = (GameObject)Instantiate(modulePrefab.gameObject, position, rotation);
+                module = Instantiate(modulePrefab.gameObject, position, rotation);
             }
             InfiniteLevelModule mod = module.GetComponent<InfiniteLevelModule>();
             // OnSpawn is delayed to the end of the frame, so the caller can position the module
