@@ -51,13 +51,13 @@ namespace Crossing
 		{
 			if (!source.isPlaying && Playlist.Count > 0)
 			{
-				int currentClip = Playlist.IndexOf(source.clip);
-				int next = ((currentClip + 1) % Playlist.Count);
+				int currentIndex = Playlist.IndexOf(source.clip);
+				int next = ((currentIndex + 1) % Playlist.Count);
 
 				if (Shuffle)
 				{
 					next = UnityEngine.Random.Range(0, Playlist.Count);
-					while (next == currentClip && Playlist.Count > 1)
+					while (next == currentIndex && Playlist.Count > 1)
 					{
 						next = UnityEngine.Random.Range(0, Playlist.Count);
 					}

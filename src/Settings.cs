@@ -25,8 +25,8 @@ namespace Crossing
             Values = new SettingsValues();
             if (PlayerPrefs.HasKey(Key))
             {
-                string v = PlayerPrefs.GetString(Key);
-                Values = (SettingsValues)SerializationHelpers.DeserializeFromContent<FullSerializerSerializer>(typeof(SettingsValues), v);
+                string content = PlayerPrefs.GetString(Key);
+                Values = (SettingsValues)SerializationHelpers.DeserializeFromContent<FullSerializerSerializer>(typeof(SettingsValues), content);
             }
             Instance = this;
         }

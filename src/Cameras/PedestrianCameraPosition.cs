@@ -25,13 +25,13 @@ namespace Crossing.Cameras
 		{
 			base.OnActivate();
 
-			var position = CrossingCamera.Instance.transform;
+			var center = CrossingCamera.Instance.transform;
 			if (Levels.Traffic.PlayerCar.Instance)
 			{
-				position = Levels.Traffic.PlayerCar.Instance.transform;
+				center = Levels.Traffic.PlayerCar.Instance.transform;
 			}
 
-			var colliders = Physics.OverlapSphere(position.position, MaxRadius, PedestrianMask);
+			var colliders = Physics.OverlapSphere(center.position, MaxRadius, PedestrianMask);
 			var pedestrians = new List<Pedestrian>();
 
 			foreach (var collider in colliders)
@@ -80,11 +80,11 @@ namespace Crossing.Cameras
 
 			// Requires both Focus and Target. The focus is pulled onto the target-to-focus line,
 			// at most MaxDistanceFromTarget away. The default float.MaxValue never clamps.
-			var diffVec = Focus.position - Target.position;
-			var diffFloat = diffVec.magnitude;
+			var offset = Focus.position - Target.position;
+			var distance = offset.magnitude;
 
 			var direction = (Focus.position - Target.position).normalized;
-			lastFocusPosition = Target.position + direction * Mathf.Min(diffFloat, MaxDistanceFromTarget);
+			lastFocusPosition = Target.position + direction * Mathf.Min(distance, MaxDistanceFromTarget);
 		}
 
 	}

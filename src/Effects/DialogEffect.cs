@@ -74,17 +74,17 @@ namespace Crossing.Effects
 			canvasRenderer.SetColor(Color.white);
 
 			// A duration of zero or less falls back to Duration.
-			var d = duration;
-			if (d <= 0.0f)
+			var delay = duration;
+			if (delay <= 0.0f)
 			{
-				d = Duration;
+				delay = Duration;
 			}
 
 			var colorChangeConfig = new GoTweenConfig();
 			colorChangeConfig.addTweenProperty(new CanvasRendererColorProperty(new Color(color.r, color.g, color.b, 0.0f)));
-			// The fade starts after d seconds and lasts FadeOutDuration. Its completion returns
+			// The fade starts after delay seconds and lasts FadeOutDuration. Its completion returns
 			// the object to the pool.
-			colorChangeConfig.delay = d;
+			colorChangeConfig.delay = delay;
 			colorChangeConfig.easeType = GoEaseType.CubicIn;
 			var colorChangeTween = new GoTween(canvasRenderer, FadeOutDuration, colorChangeConfig, delegate (AbstractGoTween t)
 			{
@@ -119,15 +119,15 @@ namespace Crossing.Effects
 			// The last fade left the reused renderer transparent.
 			canvasRenderer.SetColor(Color.white);
 
-			var d = duration;
-			if (d <= 0.0f)
+			var delay = duration;
+			if (delay <= 0.0f)
 			{
-				d = Duration;
+				delay = Duration;
 			}
 
 			var colorChangeConfig = new GoTweenConfig();
 			colorChangeConfig.addTweenProperty(new CanvasRendererColorProperty(new Color(color.r, color.g, color.b, 0.0f)));
-			colorChangeConfig.delay = d;
+			colorChangeConfig.delay = delay;
 			colorChangeConfig.easeType = GoEaseType.CubicIn;
 			var colorChangeTween = new GoTween(canvasRenderer, FadeOutDuration, colorChangeConfig, delegate (AbstractGoTween t)
 			{

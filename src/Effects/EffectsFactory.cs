@@ -150,8 +150,8 @@ namespace Crossing.Effects
                     // Damage falls off linearly with distance from the car's pivot and is clamped
                     // to 0..1. For example, with radius 10 and distance 4, the car takes 0.6 ×
                     // damage.
-                    var f = Mathf.Clamp01((radius - distance) / radius);
-                    var cardamage = f * damage;
+                    var falloff = Mathf.Clamp01((radius - distance) / radius);
+                    var cardamage = falloff * damage;
                     car.AddDamage(cardamage);
                 }
 

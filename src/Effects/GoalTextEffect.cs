@@ -80,10 +80,10 @@ namespace Crossing.Effects
             }
 
             var show = false;
-            var level = StateManager.Instance.State == State.Level;
+            var inLevel = StateManager.Instance.State == State.Level;
             if (!destroyed)
             {
-                if (level && TargetTransform && distance <= MaxDistance && screenPosition.HasValue)
+                if (inLevel && TargetTransform && distance <= MaxDistance && screenPosition.HasValue)
                 {
                     // The label shows only when nothing on BlockLayers lies between the camera and
                     // the target.

@@ -86,9 +86,9 @@ namespace Crossing.Utility
 
             if (Input.GetKeyDown(KeyCode.G) && Application.isEditor && Recording)
             {
-                var se = new ScoreEvent(Vector3.zero, 0, "Hurr Durr Durr", 0, string.Empty);
-                LevelScore.Instance.AddTemp(se, false);
-                SaveRecording(se);
+                var scoreEvent = new ScoreEvent(Vector3.zero, 0, "Hurr Durr Durr", 0, string.Empty);
+                LevelScore.Instance.AddTemp(scoreEvent, false);
+                SaveRecording(scoreEvent);
             }
         }
 
