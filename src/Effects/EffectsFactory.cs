@@ -120,8 +120,7 @@ namespace Crossing.Effects
 
         public static GameObject Blood(Vector3 position, Quaternion rotation)
         {
-            var blood = Instance.BloodFastPool.FastInstantiate(position, rotation, FastPoolManager.Instance.transform);
-            return blood;
+            return Instance.BloodFastPool.FastInstantiate(position, rotation, FastPoolManager.Instance.transform);
         }
 
         public static GameObject Explosion(Vector3 position, float radius, float force, float damage, LayerMask layers)
@@ -151,8 +150,7 @@ namespace Crossing.Effects
                     // to 0..1. For example, with radius 10 and distance 4, the car takes 0.6 ×
                     // damage.
                     var falloff = Mathf.Clamp01((radius - distance) / radius);
-                    var cardamage = falloff * damage;
-                    car.AddDamage(cardamage);
+                    car.AddDamage(falloff * damage);
                 }
 
                 var body = collider.GetComponentInParent<Rigidbody>();

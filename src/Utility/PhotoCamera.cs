@@ -119,8 +119,7 @@ namespace Crossing.Utility
             {
                 // Frames a subject 3 to 6 units across at the target distance; at 30 units with
                 // 4.5 the field of view is about 17 degrees.
-                float fov = 2.0f * Mathf.Atan2(Random.Range(3.0f, 6.0f), lookDistance) * Mathf.Rad2Deg;
-                desiredFov = fov;
+                desiredFov = 2.0f * Mathf.Atan2(Random.Range(3.0f, 6.0f), lookDistance) * Mathf.Rad2Deg;
             }
             return true;
         }
