@@ -257,6 +257,7 @@ namespace Crossing.Tests
             Pedestrian walker = Named<Pedestrian>("Walker");
             Assert.True(Game.RunUntil(() => walker.IdleLines.Any(Said), 300));
             Assert.True(Game.RunUntil(() => Said("Let's roll."), 300), "the driver talks in the car");
+            DialogEffect bubble = Object.FindObjectsOfType<DialogEffect>().First(d => d.GetComponentInChildren<Text>().text == "Let's roll.");
             PlayerPedestrian.Instance.Die();
             Assert.False(PlayerPedestrian.Instance.Dead);
 
@@ -264,9 +265,12 @@ namespace Crossing.Tests
             Assert.True(walker.Dead);
             Assert.False(Named<Pedestrian>("Jogger").Dead, "out of the blast");
 
-            Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<DialogEffect>().Length == 0, 600));
+            // Others keep speaking, so follow one bubble back into the pool and take it out again.
+            Assert.True(Game.RunUntil(() => !bubble.gameObject.activeSelf, 600));
+            int pooled = EffectInterface.Instance.GetComponentsInChildren<DialogEffect>(true).Length;
             EffectInterface.Instance.ChatDialog(PlayerCar.Instance.transform, "Again!", Color.white);
-            Assert.Equal(1f, Object.FindObjectOfType<DialogEffect>().GetComponentInChildren<CanvasRenderer>().GetColor().a);
+            Assert.Equal(pooled, EffectInterface.Instance.GetComponentsInChildren<DialogEffect>(true).Length);
+            Assert.Equal(1f, Object.FindObjectsOfType<DialogEffect>().First(d => d.GetComponentInChildren<Text>().text == "Again!").GetComponentInChildren<CanvasRenderer>().GetColor().a);
         }
 
         [Fact]
