@@ -41,9 +41,14 @@ namespace Crossing.Tests
             car.Rigidbody.angularVelocity = Vector3.zero;
         }
 
+        private static DialogEffect Bubble(string line)
+        {
+            return Object.FindObjectsOfType<DialogEffect>().FirstOrDefault(d => d.GetComponentInChildren<Text>().text == line);
+        }
+
         private static bool Said(string line)
         {
-            return Object.FindObjectsOfType<DialogEffect>().Any(d => d.GetComponentInChildren<Text>().text == line);
+            return Bubble(line) != null;
         }
 
         [Fact]
@@ -257,7 +262,7 @@ namespace Crossing.Tests
             Pedestrian walker = Named<Pedestrian>("Walker");
             Assert.True(Game.RunUntil(() => walker.IdleLines.Any(Said), 300));
             Assert.True(Game.RunUntil(() => Said("Let's roll."), 300), "the driver talks in the car");
-            DialogEffect bubble = Object.FindObjectsOfType<DialogEffect>().First(d => d.GetComponentInChildren<Text>().text == "Let's roll.");
+            DialogEffect bubble = Bubble("Let's roll.");
             PlayerPedestrian.Instance.Die();
             Assert.False(PlayerPedestrian.Instance.Dead);
 
@@ -270,7 +275,7 @@ namespace Crossing.Tests
             int pooled = EffectInterface.Instance.GetComponentsInChildren<DialogEffect>(true).Length;
             EffectInterface.Instance.ChatDialog(PlayerCar.Instance.transform, "Again!", Color.white);
             Assert.Equal(pooled, EffectInterface.Instance.GetComponentsInChildren<DialogEffect>(true).Length);
-            Assert.Equal(1f, Object.FindObjectsOfType<DialogEffect>().First(d => d.GetComponentInChildren<Text>().text == "Again!").GetComponentInChildren<CanvasRenderer>().GetColor().a);
+            Assert.Equal(1f, Bubble("Again!").GetComponentInChildren<CanvasRenderer>().GetColor().a);
         }
 
         [Fact]
